@@ -1,0 +1,7 @@
+namespace Server.Helmets.Query.Repository.Abstract.Entities;
+
+public interface IInventoryBluetoothScanData : IInventorySpecific
+{
+	long Address { get; set; }
+	short Rssi { get; set; }
+}

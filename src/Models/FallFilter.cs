@@ -1,0 +1,11 @@
+using Server.Helmets.Query.SDK.Events;
+
+namespace Server.Helmets.Query.Repository.Models;
+
+public class FallFilter
+{
+    /// <summary>
+    /// Duration threshold applied when a fall filter is supplied.
+    /// </summary>
+    public int ThresholdDuration { get; set; }
+}

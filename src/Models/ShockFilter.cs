@@ -1,0 +1,11 @@
+using Server.Helmets.Query.SDK.Events;
+
+namespace Server.Helmets.Query.Repository.Models;
+
+public class ShockFilter
+{
+    /// <summary>
+    /// Minimum count threshold applied when a shock filter is supplied.
+    /// </summary>
+    public int ThresholdMinNum { get; set; }
+}
