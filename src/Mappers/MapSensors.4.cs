@@ -33,12 +33,12 @@ public static partial class MapSensors
             .ForMember(dest => dest.Voltage,
                 opt => opt.MapFrom(src => src.Data[3]));
 
-        // DataLength holds the smallest reading, not the count, and Min throws when SensValue is
+        // DistanceMinValue holds the smallest reading, not the count, and Min throws when SensValue is
         // empty.
         cfg.CreateMap<DistanceData, InventoryDistance>()
-            .ForMember(dest => dest.DataLength,
+            .ForMember(dest => dest.DistanceMinValue,
                 opt => opt.MapFrom(src => src.SensValue.Min()))
-            .ForMember(dest => dest.Data,
+            .ForMember(dest => dest.DistanceValues,
                 opt => opt.MapFrom(src => src.SensValue.ToArray()));
 
         cfg.CreateMap<PressureData, InventoryPressure>()

@@ -1,6 +1,5 @@
 using Google.Protobuf;
 using NetTopologySuite.IO;
-using Server.Helmets.Query.SDK.ReadModels;
 using Server.Lib.Geo;
 
 namespace Server.Helmets.Query.Repository.Mappers;

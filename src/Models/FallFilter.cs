@@ -1,4 +1,3 @@
-using Server.Helmets.Query.SDK.Events;
 
 namespace Server.Helmets.Query.Repository.Models;
 

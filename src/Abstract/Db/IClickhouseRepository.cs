@@ -7,10 +7,10 @@ namespace Server.Helmets.Query.Repository.Abstract.Db;
 /// </summary>
 public interface IClickhouseRepository
 {
-    Task<IEnumerable<T>> QueryAsync<T>(ClickHouseConnection connection, string query, Dictionary<string, object> parameters) where T : class, new();
-    Task<IEnumerable<long>> QueryAsync(ClickHouseConnection connection, string query, Dictionary<string, object> parameters);
-    IEnumerable<T> Query<T>(ClickHouseConnection connection, string query, Dictionary<string, object> parameters) where T : class, new();
-    IEnumerable<long> Query(ClickHouseConnection connection, string query, Dictionary<string, object> parameters);
+    Task<IEnumerable<T>> QueryAsync<T>(ClickHouseConnection connection, string query, Dictionary<string, object> parameters = null) where T : class, new();
+    Task<IEnumerable<long>> QueryAsync(ClickHouseConnection connection, string query, Dictionary<string, object> parameters = null);
+    IEnumerable<T> Query<T>(ClickHouseConnection connection, string query, Dictionary<string, object> parameters = null) where T : class, new();
+    IEnumerable<long> Query(ClickHouseConnection connection, string query, Dictionary<string, object> parameters = null);
     /// <summary>
     /// excludeFields drops columns that the table does not take on insert.
     /// </summary>

@@ -17,3 +17,7 @@ public interface IInventoryMetricsState
 	/// </summary>
 	MetricsState MetricsState { get; set; }
 }
+
+public interface IInventorySpecificMetrics : IInventorySpecific, IInventoryMetrics
+{
+}

@@ -2,6 +2,7 @@ using Server.Helmets.Query.SDK.Models.Requests;
 using Server.Helmets.Query.SDK.Models.Responses;
 using System.Threading.Tasks;
 using Server.Helmets.Query.Repository.Entities.Db.Inventory;
+using Version = Server.Helmets.Query.Repository.Entities.Db.Inventory.Version;
 
 namespace Server.Helmets.Query.Repository.Abstract.SensorEvents;
 

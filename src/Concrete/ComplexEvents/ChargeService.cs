@@ -38,7 +38,7 @@ public class ChargeService : IChargeService
     /// </summary>
     public async Task<HelmetConditionItemResponse<ChargeSensorResponse>> GetChargeConditionAsync(ConditionRequest request)
     {
-        return await _conditionHelper.GetAsync(request, _settings.AlarmDelay, GetChargeConditionByEvent);
+        return await _conditionHelper.GetAsync<ChargeSensorResponse, InventoryBattery>(request, _settings.AlarmDelay, GetChargeConditionByEvent);
     }
 
     public HelmetConditionItemResponse<ChargeSensorResponse>
@@ -53,7 +53,7 @@ public class ChargeService : IChargeService
 
     public Task<HelmetConditionItemResponse<HelmetCondition>> GetCommonConditionAsync(ConditionRequest request)
     {
-        return _conditionHelper.GetAsync(request, _settings.AlarmDelay, GetConditionByEvent);
+        return _conditionHelper.GetAsync<HelmetCondition, InventoryCondition>(request, _settings.AlarmDelay, GetConditionByEvent);
     }
 
     public HelmetConditionItemResponse<HelmetCondition> GetCommonCondition(ConditionRequest request,

@@ -38,7 +38,7 @@ public class MotionService : IMotionService
 
     public async Task<HelmetConditionItemResponse<MotionState>> GetConditionAsync(ConditionRequest request)
     {
-        return await _conditionHelper.GetAsync(request, _settings.AlarmDelay, GetConditionByEvent);
+        return await _conditionHelper.GetAsync<MotionState, InventoryMotion>(request, _settings.AlarmDelay, GetConditionByEvent);
     }
 
     public HelmetConditionItemResponse<MotionState> GetCondition(ConditionRequest request, InventoryMotion sensor)

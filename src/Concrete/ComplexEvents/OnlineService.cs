@@ -42,14 +42,14 @@ public class OnlineService : IOnlineService
             // continue below and never reaches the result.
             switch (item.Metrics)
             {
-                case Metrics.HelmetWentOff:
+                case Metrics.WentOffline:
                     response.Type = PublicEventType.HelmetOffline;
                     response.Offline = new OfflineResponse
                     {
                         Comment = item.Comment,
                     };
                     break;
-                case Metrics.HelmetWentOn:
+                case Metrics.WentOnline:
                     response.Type = PublicEventType.HelmetOnline;
                     response.Online = new OnlineResponse
                     {

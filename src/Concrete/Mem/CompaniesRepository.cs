@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Server.Helmets.Broker.SDK.Models.Responses.Customer;
 using Server.Helmets.Query.Repository.Abstract.Mem;
-using Server.Lib.ApiInteraction.Models;
 using System.Collections.Concurrent;
 
 namespace Server.Helmets.Query.Repository.Concrete.Mem

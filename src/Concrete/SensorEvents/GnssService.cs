@@ -4,7 +4,7 @@ using Server.Helmets.Query.Repository.Abstract.Helpers;
 using Server.Helmets.Query.Repository.Abstract.Mem;
 using Server.Helmets.Query.Repository.Abstract.SensorEvents;
 using Server.Helmets.Query.Repository.Entities.Db.Inventory;
-using Server.Helmets.Query.Repository.Entities.Mem;
+using ISpecificSensorsRepository = Server.Helmets.Query.Repository.Abstract.Db.Inventory.ISpecificSensorsRepository;
 using Server.Helmets.Query.SDK.Models.Requests;
 using Server.Helmets.Query.SDK.Models.Responses;
 using Server.Lib.Geo.Models;

@@ -4,6 +4,7 @@ using Server.Helmets.Query.Repository.Abstract.SensorEvents;
 using Server.Helmets.Query.Repository.Entities.Db.Inventory;
 using Server.Helmets.Query.SDK.Models.Requests;
 using Server.Helmets.Query.SDK.Models.Responses;
+using ISpecificSensorsRepository = Server.Helmets.Query.Repository.Abstract.Mem.ISpecificSensorsRepository;
 
 namespace Server.Helmets.Query.Repository.Concrete.SensorEvents;
 

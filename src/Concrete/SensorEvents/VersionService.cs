@@ -6,6 +6,7 @@ using Server.Helmets.Query.Repository.Entities.Db.Inventory;
 using Server.Helmets.Query.SDK.Models.Requests;
 using Server.Helmets.Query.SDK.Models.Responses;
 using Version = Server.Helmets.Query.Repository.Entities.Db.Inventory.Version;
+using ISpecificSensorsRepository = Server.Helmets.Query.Repository.Abstract.Mem.ISpecificSensorsRepository;
 
 namespace Server.Helmets.Query.Repository.Concrete.SensorEvents;
 

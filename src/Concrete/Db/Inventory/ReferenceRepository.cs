@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System;
 using Google.Protobuf.WellKnownTypes;
 using System.Data;
-using Server.Helmets.Query.Repository.Entities.Db.Base;
 
 namespace Server.Helmets.Query.Repository.Concrete.Db.Inventory
 {

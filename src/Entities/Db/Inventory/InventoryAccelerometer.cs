@@ -9,7 +9,7 @@ namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
 /// </summary>
 public class InventoryAccelerometer : InventorySpecific, IInventoryAccelerometer
 {
-    public Metrics Metrics { get; } = Metrics.Accelerometer;
+    public Metrics Metrics { get; } = Metrics.Impact;
 
     /// <summary>
     /// MinValue and -1 mean no previous event and no interval known yet.

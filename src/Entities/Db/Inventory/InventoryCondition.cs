@@ -9,7 +9,7 @@ namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
 /// </summary>
 public class InventoryCondition : InventorySpecific, IInventoryCondition
 {
-    public Metrics Metrics { get; } = Metrics.HelmetCondition;
+    public Metrics Metrics { get; } = Metrics.Condition;
 
     public int[] LocationGeofences { get; set; } = Array.Empty<int>();
     public DateTimeOffset PrevEventTime { get; set; } = DateTimeOffset.MinValue;

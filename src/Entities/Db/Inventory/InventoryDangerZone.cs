@@ -9,7 +9,7 @@ namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
 /// </summary>
 public class InventoryDangerZone : InventorySpecific, IInventoryDangerZone
 {
-    public Metrics Metrics { get; } = Metrics.DangerZone;
+    public Metrics Metrics { get; } = Metrics.Zone;
 
     public MetricsState MetricsState { get; set; } = MetricsState.On;
 

@@ -26,5 +26,5 @@ public class InventoryLocation : InventorySpecific, IInventoryLocation
 
     public long LocationRadar { get; set; }
 
-    public Metrics Metrics { get; } = Metrics.LocationIdle;
+    public Metrics Metrics { get; } = Metrics.Location;
 }

@@ -37,5 +37,5 @@ public class InventoryMotion : InventorySpecific, IInventoryMotion
         MotionState = MotionState.Unknown;
     }
 
-    public Metrics Metrics { get; } = Metrics.MotionState;
+    public Metrics Metrics { get; } = Metrics.Movement;
 }

@@ -10,7 +10,7 @@ namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
 /// </summary>
 public class InventoryOutOfRange : InventorySpecific, IInventoryOutOfRange
 {
-    public Metrics Metrics { get; } = Metrics.OutOfRange;
+    public Metrics Metrics { get; } = Metrics.Range;
     public MetricsState MetricsState { get; set; } = MetricsState.Valid;
     /// <summary>
     /// Starts as an empty array, so readers never get null when no geofences match.

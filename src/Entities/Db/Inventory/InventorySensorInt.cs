@@ -9,7 +9,7 @@ namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
 /// </summary>
 public class InventorySensorInt : InventorySpecific, IInventorySensorInt
 {
-    public Metrics Metrics { get; } = Metrics.SensorInt;
+    public Metrics Metrics { get; } = Metrics.SensorIn;
     public MetricsState MetricsState { get; set; } = MetricsState.Valid;
     public int[] LocationGeofences { get; set; } = [];
 

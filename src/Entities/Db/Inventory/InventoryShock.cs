@@ -9,7 +9,7 @@ namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
 /// </summary>
 public class InventoryShock : InventorySpecific, IInventoryShock
 {
-    public Metrics Metrics { get; } = Metrics.Shock;
+    public Metrics Metrics { get; } = Metrics.Hit;
     public MetricsState MetricsState { get; set; } = MetricsState.Valid;
     public int[] LocationGeofences { get; set; } = [];
 

@@ -1,4 +1,3 @@
-using Server.Helmets.Query.Repository.Abstract.Entities;
 using Server.Helmets.Query.SDK.Enums;
 
 namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
@@ -6,10 +5,7 @@ namespace Server.Helmets.Query.Repository.Entities.Db.Inventory;
 /// <summary>
 /// Base row for a single metric; Metrics has no setter, so subclasses hide it with a fixed value.
 /// </summary>
-public class InventorySpecific : IInventorySpecific
+public partial class InventorySpecific
 {
-    public long Serial { get; set; }
-    public DateTimeOffset EventTime { get; set; }
-    public DateTimeOffset ReceivedTime { get; set; }
     public Metrics Metrics { get; }
 }

@@ -1,0 +1,6 @@
+namespace Server.Helmets.Broker.SDK.Models.Responses.Customer;
+
+public class GeofenceListResponse
+{
+    public List<GeofenceDetailsResponse> Data { get; set; } = [];
+}

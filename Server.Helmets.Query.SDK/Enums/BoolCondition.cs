@@ -1,0 +1,8 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum BoolCondition
+{
+    Unknown,
+    Free,
+    Busy,
+}

@@ -1,0 +1,8 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum ChargeState
+{
+    Unknown,
+    Charging,
+    Discharging,
+}

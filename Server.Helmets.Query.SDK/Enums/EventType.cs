@@ -1,0 +1,33 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum EventType
+{
+    Unknown,
+    CarCoupleBraking,
+    CollisionWarning,
+    ConditionExhaustGas,
+    CoordinatesDevice,
+    DefPump,
+    FastAcceleration,
+    FastDeceleration,
+    ForwardCollisionWarning,
+    GeolocationCompass,
+    GnssValues,
+    HarshBreaking,
+    HarshBreakingv2,
+    HarshCornering,
+    HighWay,
+    HydraulicValueSession,
+    InvalidValuesMetrics,
+    LevelReagentVessel,
+    OilingPumpExecutionSessionPeriod,
+    PedestrianCollisionWarning,
+    PedestrianImpact,
+    PressureOilingPump,
+    RpmEngine,
+    Speeding,
+    TemperatureCoolingFluid,
+    TemperatureReagent,
+    Tentativa,
+    VoltageBattery,
+}

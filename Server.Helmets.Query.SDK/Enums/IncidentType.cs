@@ -1,0 +1,33 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum IncidentType
+{
+    Unknown,
+    CoolantTemperatureHighIdlingRevision,
+    CoolingFluidLevelLow,
+    CoordinatesDevice,
+    DefPump,
+    DefStopIncidentCause,
+    ElectronicSystemLock,
+    EngineCoolingFluidOverheat,
+    EngineOilLevelLow,
+    GeolocationCompass,
+    IncidentCodesCollection,
+    InvalidValues,
+    LevelReagentVessel,
+    ModeFunctionalityStatus,
+    RiskBasedOnCarCoupleBraking,
+    RiskBasedOnCollisionWarning,
+    RiskBasedOnDistractedDriving,
+    RiskBasedOnDriverBehavior,
+    RiskBasedOnFastAcceleration,
+    RiskBasedOnForwardCollisionWarning,
+    RiskBasedOnHarshBreaking,
+    RiskBasedOnHarshCornering,
+    RiskBasedOnPedestrianCollision,
+    RiskBasedOnRoadType,
+    RiskBasedOnSpeeding,
+    RiskBasedOnTentative,
+    RiskBasedOnTiredDriving,
+    TemperatureReagent,
+}

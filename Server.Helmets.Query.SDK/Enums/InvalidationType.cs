@@ -1,0 +1,6 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum InvalidationType
+{
+    Unknown,
+}

@@ -1,0 +1,12 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum MetricsState
+{
+    Unknown,
+    Valid,
+    Incoming,
+    On,
+    Disabled,
+    OutOfRange,
+    OpenOther,
+}

@@ -1,0 +1,8 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum MotionState
+{
+    Unknown,
+    Idle,
+    Moving,
+}

@@ -1,0 +1,9 @@
+namespace Server.Helmets.Query.SDK.Enums;
+
+public enum OrientationCondition
+{
+    NoChange,
+    Positive,
+    Neutral,
+    Negative,
+}

@@ -1,0 +1,5 @@
+namespace Server.Helmets.Query.Repository.Abstract.Entities;
+
+public interface IInventoryRaw : IInventorySpecificMetrics, IInventoryComment
+{
+}
