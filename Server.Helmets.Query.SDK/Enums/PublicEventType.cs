@@ -14,4 +14,8 @@ public enum PublicEventType
     HelmetShock,
     HelmetSos,
     OutOfRange,
+    PutOn,
+    TakeOff,
+    PpeOn,
+    PpeOff,
 }

@@ -468,7 +468,7 @@ namespace Server.Helmets.Query.Repository.Concrete
                 if (waitingListProcess && !s.IsUnknown())
                 {
                     prev.TrackPoint.TopoPoint = null;
-                    prev = TrackPointRelation.Create(t, PointStatus.Split);
+                    prev = TrackPointRelation.Create(t, PointStatus.Move);
                     trackList.AddLast(prev);
                     waitingListProcess = false;
                     continue;

@@ -20,4 +20,6 @@ public class HelmetAnyTypeEventProperties
     public RestartResponse Restart { get; set; }
     public ShockResponse Shock { get; set; }
     public SosResponse Sos { get; set; }
+    public PutOnResponse PutOn { get; set; }
+    public TakeOffResponse TakeOff { get; set; }
 }

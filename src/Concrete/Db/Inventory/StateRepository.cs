@@ -355,10 +355,10 @@ public class StateRepository : ClickhouseConnection, IStateRepository, IBulkInse
         var req = _mapper.Map<MetricsRequest>(request);
         req.OrderBy = "EventTime, Serial, Metrics, ReceivedTime";
 
-        var skip = 0;
+        // Cancelled rows leave the FINAL read, so every page is read from the start.
         while (true)
         {
-            req.Skip = skip;
+            req.Skip = 0;
             req.Take = limit;
 
             var items = await GetMetricsAsync<InventoryStateVCMT>(req);
@@ -371,7 +371,6 @@ public class StateRepository : ClickhouseConnection, IStateRepository, IBulkInse
             await BulkInsertAsync(items.ToArray());
             
             if (items.Count() != limit) break;
-            skip += limit;
         }
     }
     

@@ -179,15 +179,14 @@ namespace Server.Helmets.Query.Repository.Concrete.Db.Report
             foreach (var r in requests)
             {
                 var mapping = _mapper.Map<ReportActivityRequest>(r);
-                // A fixed, stable order is needed so Skip and Take pages never overlap or skip
-                // rows between iterations.
+                // A fixed, stable order keeps the pages apart. Cancelled rows leave the FINAL read,
+                // so every page is read from the start.
                 mapping.OrderBy = $"`From`, Serial, GeofenceId";
 
-                int skip = 0;
                 while (true)
                 {
                     // Create request
-                    mapping.Skip = skip;
+                    mapping.Skip = 0;
                     mapping.Take = limit;
 
                     // Get items
@@ -209,9 +208,6 @@ namespace Server.Helmets.Query.Repository.Concrete.Db.Report
                     {
                         break;
                     }
-
-                    // Next iteration
-                    skip += limit;
                 }
             }
         }
