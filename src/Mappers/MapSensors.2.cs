@@ -1,3 +1,5 @@
+using AutoMapper;
+
 namespace Server.Helmets.Query.Repository.Mappers;
 
 public static partial class MapSensors
@@ -5,7 +7,9 @@ public static partial class MapSensors
     /// <summary>
     /// This registers every sensor and inventory map on the given profile. It should run once per
     /// profile, because registering the same type pair twice makes the later configuration replace
-    /// the earlier one.
+    /// the earlier one. Maps from a device message, and location to point, validate no member list:
+    /// the caller sets the entity's serial, receive time and derived fields, and validation cannot
+    /// follow the device members through the MapFrom conversions.
     /// </summary>
     public static void Map(MappingProfile p)
     {
@@ -13,7 +17,7 @@ public static partial class MapSensors
         // BLE items keep their payload as a plain byte array. ToByteArray copies the protobuf
         // ByteString, so the entity does not share the buffer of the incoming message. The other
         // members are listed explicitly even though their names already match.
-        p.CreateMap<SDK.Models.IncomingEvents.BleItem, Entities.Db.Inventory.InventoryBleItem>()
+        p.CreateMap<SDK.Models.IncomingEvents.BleItem, Entities.Db.Inventory.InventoryBleItem>(MemberList.None)
             .ForMember(dest => dest.Address, opt => opt.MapFrom(src => src.Address))
             .ForMember(dest => dest.Data, opt => opt.MapFrom(src => src.Data.ToByteArray()))
             .ForMember(dest => dest.Rssi, opt => opt.MapFrom(src => src.Rssi))
@@ -24,7 +28,7 @@ public static partial class MapSensors
         #region InventoryDlrpItem
         // Only the payload needs explicit conversion, from ByteString to byte array. The remaining
         // members map by AutoMapper name matching.
-        p.CreateMap<SDK.Models.IncomingEvents.DlrpItem, Entities.Db.Inventory.InventoryDlrpItem>()
+        p.CreateMap<SDK.Models.IncomingEvents.DlrpItem, Entities.Db.Inventory.InventoryDlrpItem>(MemberList.None)
             .ForMember(dest => dest.Data, opt => opt.MapFrom(src => src.Data.ToByteArray()))
             ;
         #endregion
@@ -33,7 +37,7 @@ public static partial class MapSensors
         // Every device-to-entity map decodes EventTime with EventTimeDecoder.Decode, and every
         // entity-to-device map encodes it with Encode. The two calls must stay inverse to each
         // other, or timestamps will shift on each round trip.
-        p.CreateMap<SDK.Models.IncomingEvents.AccelerometerData, Entities.Db.Inventory.InventoryAccelerometer>()
+        p.CreateMap<SDK.Models.IncomingEvents.AccelerometerData, Entities.Db.Inventory.InventoryAccelerometer>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.AccelerometerX, opt => opt.MapFrom(src => src.X))
             .ForMember(dest => dest.AccelerometerY, opt => opt.MapFrom(src => src.Y))
@@ -45,21 +49,20 @@ public static partial class MapSensors
             .ForMember(dest => dest.Y, opt => opt.MapFrom(src => src.AccelerometerY))
             .ForMember(dest => dest.Z, opt => opt.MapFrom(src => src.AccelerometerZ));
 
-        // This builds accelerometer data from a BLE item, which carries no axis values. EventTime
-        // is encoded from the item and X, Y and Z are set to zero. A caller cannot tell these
-        // zeros from a real zero reading.
+        // Bytes 0 to 2 are cast to sbyte, so axis values fall in -128..127 and 0xFF reads as -1. A
+        // shorter Data array throws on indexing.
         p.CreateMap<Entities.Db.Inventory.InventoryBleItem, SDK.Models.IncomingEvents.AccelerometerData>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
-            .ForMember(dest => dest.X, opt => opt.MapFrom(src => 0))
-            .ForMember(dest => dest.Y, opt => opt.MapFrom(src => 0))
-            .ForMember(dest => dest.Z, opt => opt.MapFrom(src => 0))
+            .ForMember(dest => dest.X, opt => opt.MapFrom(src => (sbyte)src.Data[0]))
+            .ForMember(dest => dest.Y, opt => opt.MapFrom(src => (sbyte)src.Data[1]))
+            .ForMember(dest => dest.Z, opt => opt.MapFrom(src => (sbyte)src.Data[2]))
             ;
         #endregion
 
         #region InventoryAngle
         // Tilt is cast to uint on the way in. The reverse map at 52 assigns AngleTilt back without
         // a cast, which relies on the types AutoMapper can convert between.
-        p.CreateMap<SDK.Models.IncomingEvents.AngleData, Entities.Db.Inventory.InventoryAngle>()
+        p.CreateMap<SDK.Models.IncomingEvents.AngleData, Entities.Db.Inventory.InventoryAngle>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.AngleTilt, opt => opt.MapFrom(src => (uint)src.Tilt));
 
@@ -69,14 +72,16 @@ public static partial class MapSensors
         #endregion
 
         #region InventoryBattery
-        p.CreateMap<SDK.Models.IncomingEvents.BatteryData, Entities.Db.Inventory.InventoryBattery>()
+        // Device temperatures (battery, pressure sensor, temperature sensor) are hundredths of a
+        // kelvin; entities keep degrees Celsius. Each Kelvin2Celsius has its Celsius2Kelvin back.
+        p.CreateMap<SDK.Models.IncomingEvents.BatteryData, Entities.Db.Inventory.InventoryBattery>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.BatteryAvgCurr, opt => opt.MapFrom(src => src.AvgCurr))
             .ForMember(dest => dest.BatteryCapacity, opt => opt.MapFrom(src => src.Capacity))
             .ForMember(dest => dest.BatteryState, opt => opt.MapFrom(src => src.ChargeState))
             .ForMember(dest => dest.BatterySoc, opt => opt.MapFrom(src => src.SOC))
             .ForMember(dest => dest.BatterySoh, opt => opt.MapFrom(src => src.SOH))
-            .ForMember(dest => dest.BatteryTemp, opt => opt.MapFrom(src => src.BatTemp))
+            .ForMember(dest => dest.BatteryTemp, opt => opt.MapFrom(src => Kelvin2Celsius((decimal)src.BatTemp)))
             .ForMember(dest => dest.BatteryVoltageMv, opt => opt.MapFrom(src => src.VoltageMv));
 
         p.CreateMap<Entities.Db.Inventory.InventoryBattery, SDK.Models.IncomingEvents.BatteryData>()
@@ -86,13 +91,13 @@ public static partial class MapSensors
             .ForMember(dest => dest.ChargeState, opt => opt.MapFrom(src => src.BatteryState))
             .ForMember(dest => dest.SOC, opt => opt.MapFrom(src => src.BatterySoc))
             .ForMember(dest => dest.SOH, opt => opt.MapFrom(src => src.BatterySoh))
-            .ForMember(dest => dest.BatTemp, opt => opt.MapFrom(src => src.BatteryTemp))
-            .ForMember(dest => dest.VoltageMv, opt => opt.MapFrom(src => src.BatteryVoltageMv));
+            .ForMember(dest => dest.BatTemp, opt => opt.MapFrom(src => Celsius2Kelvin((decimal)src.BatteryTemp)))
+            .ForMember(dest => dest.VoltageMv, opt => opt.MapFrom(src => src.BatteryVoltageMv))
+            .ForMember(dest => dest.Voltage, opt => opt.Ignore());
 
-        // This builds a BatteryData from a BLE item, which has no battery fields. Only EventTime
-        // comes from the source. Every other member is a fixed placeholder, so callers get a fully
-        // populated message and no member is left to convention. The BatTemp constant and the
-        // Discharging state are fixed values, not readings.
+        // This builds a BatteryData from a BLE item. EventTime comes from the item and Voltage from
+        // byte 3, kept unsigned as the raw voltage, 0..255. Every other member is a fixed
+        // placeholder; the BatTemp constant and the Discharging state are not readings.
         p.CreateMap<Entities.Db.Inventory.InventoryBleItem, SDK.Models.IncomingEvents.BatteryData>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
             .ForMember(dest => dest.AvgCurr, opt => opt.MapFrom(src => 0))
@@ -101,7 +106,8 @@ public static partial class MapSensors
             .ForMember(dest => dest.ChargeState, opt => opt.MapFrom(src => SDK.Models.IncomingEvents.BatteryData.Types.ChargeState.Discharging))
             .ForMember(dest => dest.SOC, opt => opt.MapFrom(src => 0))
             .ForMember(dest => dest.SOH, opt => opt.MapFrom(src => 0))
-            .ForMember(dest => dest.VoltageMv, opt => opt.MapFrom(src => 0));
+            .ForMember(dest => dest.VoltageMv, opt => opt.MapFrom(src => 0))
+            .ForMember(dest => dest.Voltage, opt => opt.MapFrom(src => src.Data[3]));
         #endregion
 
         #region InventoryBluetooth
@@ -114,17 +120,16 @@ public static partial class MapSensors
         #region InventoryFall
         // Only Duration is renamed, to FallDuration. Other FallData members reach InventoryFall
         // through name matching. There is no reverse map to FallData here.
-        p.CreateMap<SDK.Models.IncomingEvents.FallData, Entities.Db.Inventory.InventoryFall>()
+        p.CreateMap<SDK.Models.IncomingEvents.FallData, Entities.Db.Inventory.InventoryFall>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.FallDuration, opt => opt.MapFrom(src => src.Duration))
             ;
         #endregion
 
         #region InventoryDistance
-        // SensValue is copied into DistanceValues as a collection. MinValue is stored as
-        // DistanceMinValue, but the reverse map at 107 does not set MinValue explicitly, so it is
-        // filled only if a convention match exists.
-        p.CreateMap<SDK.Models.IncomingEvents.DistanceData, Entities.Db.Inventory.InventoryDistance>()
+        // SensValue is copied into DistanceValues as a collection. The device's MinValue is stored
+        // as DistanceMinValue, as sent, and the reverse map sends it back as MinValue.
+        p.CreateMap<SDK.Models.IncomingEvents.DistanceData, Entities.Db.Inventory.InventoryDistance>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.DistanceMinValue, opt => opt.MapFrom(src => src.MinValue))
             .ForMember(dest => dest.DistanceValues, opt => opt.MapFrom(src => src.SensValue))
@@ -133,6 +138,7 @@ public static partial class MapSensors
         p.CreateMap<Entities.Db.Inventory.InventoryDistance, SDK.Models.IncomingEvents.DistanceData>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
             .ForMember(dest => dest.SensValue, opt => opt.MapFrom(src => src.DistanceValues))
+            .ForMember(dest => dest.MinValue, opt => opt.MapFrom(src => src.DistanceMinValue))
             ;
 
         p.CreateMap<Entities.Db.Inventory.InventoryDistance, Entities.Db.Inventory.InventoryDistance>();
@@ -143,7 +149,7 @@ public static partial class MapSensors
         // divided by speedDecimals. The map at 124 multiplies by the same constants, so both
         // directions must change together or coordinates will drift on a round trip. Course is
         // copied without scaling.
-        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.DataPoint, Entities.Db.Inventory.InventoryLocation>()
+        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.DataPoint, Entities.Db.Inventory.InventoryLocation>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.LocationLon, opt => opt.MapFrom(src => src.Lon / geoDecimals))
             .ForMember(dest => dest.LocationLat, opt => opt.MapFrom(src => src.Lat / geoDecimals))
@@ -161,7 +167,7 @@ public static partial class MapSensors
         #endregion
 
         #region InventoryMotion
-        p.CreateMap<SDK.Models.IncomingEvents.MotionData, Entities.Db.Inventory.InventoryMotion>()
+        p.CreateMap<SDK.Models.IncomingEvents.MotionData, Entities.Db.Inventory.InventoryMotion>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.MotionState, opt => opt.MapFrom(src => src.Tag));
 
@@ -173,7 +179,7 @@ public static partial class MapSensors
         #region InventoryPoint
         // ReverseMap registers the opposite direction by convention alone. Members named
         // differently on the two types stay unset when mapping back.
-        p.CreateMap<Entities.Db.Inventory.InventoryLocation, Entities.Db.Inventory.InventoryPoint>()
+        p.CreateMap<Entities.Db.Inventory.InventoryLocation, Entities.Db.Inventory.InventoryPoint>(MemberList.None)
             .ReverseMap();
 
         p.CreateMap<Entities.Db.Inventory.InventoryPoint, Entities.Db.Inventory.InventoryPoint>();
@@ -183,9 +189,9 @@ public static partial class MapSensors
         // The wire pressure is an integer in hundredths; dividing by 100D gives a double with two
         // decimals. For example, 101325 is stored as 1013.25. The D suffix forces floating
         // division; an integer divisor would drop the fraction.
-        p.CreateMap<SDK.Models.IncomingEvents.PressureData, Entities.Db.Inventory.InventoryPressure>()
+        p.CreateMap<SDK.Models.IncomingEvents.PressureData, Entities.Db.Inventory.InventoryPressure>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
-            .ForMember(dest => dest.PressureTemperature, opt => opt.MapFrom(src => src.Temperature))
+            .ForMember(dest => dest.PressureTemperature, opt => opt.MapFrom(src => Kelvin2Celsius((decimal)src.Temperature)))
             .ForMember(dest => dest.PressureValue, opt => opt.MapFrom(src => src.Value / 100D))
             ;
 
@@ -194,12 +200,12 @@ public static partial class MapSensors
         // round-trips exactly only when it has at most two decimals.
         p.CreateMap<Entities.Db.Inventory.InventoryPressure, SDK.Models.IncomingEvents.PressureData>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
-            .ForMember(dest => dest.Temperature, opt => opt.MapFrom(src => src.PressureTemperature))
+            .ForMember(dest => dest.Temperature, opt => opt.MapFrom(src => Celsius2Kelvin((decimal)src.PressureTemperature)))
             .ForMember(dest => dest.Value, opt => opt.MapFrom(src => (uint)(src.PressureValue * 100D)));
         #endregion
 
         #region InventorySatInfo
-        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.SatInfo, Entities.Db.Inventory.InventorySatInfo>()
+        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.SatInfo, Entities.Db.Inventory.InventorySatInfo>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.SatInfoAzimuth, opt => opt.MapFrom(src => src.SatAzimuth))
             .ForMember(dest => dest.SatInfoElevation, opt => opt.MapFrom(src => src.SatElevation))
@@ -224,7 +230,7 @@ public static partial class MapSensors
         // Shock messages carry their timestamp in EventTimeMs, not EventTime. Decode is still used
         // on it, so it must accept this field's unit. The reverse map at 193 writes back into
         // EventTimeMs to match.
-        p.CreateMap<SDK.Models.IncomingEvents.ShockData, Entities.Db.Inventory.InventoryShock>()
+        p.CreateMap<SDK.Models.IncomingEvents.ShockData, Entities.Db.Inventory.InventoryShock>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTimeMs)))
             .ForMember(dest => dest.ShockDuration, opt => opt.MapFrom(src => src.TimeExceedMs))
             .ForMember(dest => dest.ShockThresholdDuration, opt => opt.MapFrom(src => src.ThresholdTime))
@@ -240,7 +246,7 @@ public static partial class MapSensors
         #endregion
 
         #region InventorySos
-        p.CreateMap<SDK.Models.IncomingEvents.SOSData, Entities.Db.Inventory.InventorySos>()
+        p.CreateMap<SDK.Models.IncomingEvents.SOSData, Entities.Db.Inventory.InventorySos>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)));
 
         p.CreateMap<Entities.Db.Inventory.InventorySos, SDK.Models.IncomingEvents.SOSData>()
@@ -250,7 +256,7 @@ public static partial class MapSensors
         #region InventorySystem
         // Version strings and reset cause are renamed into prefixed entity members. There is no
         // EventTime conversion for system data in either direction.
-        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.InventorySystem>()
+        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.InventorySystem>(MemberList.None)
             .ForMember(dest => dest.SystemHardwareVersion, opt => opt.MapFrom(src => src.HwVer))
             .ForMember(dest => dest.SystemSoftwareVersion, opt => opt.MapFrom(src => src.FwVer))
             .ForMember(dest => dest.SystemResetCause, opt => opt.MapFrom(src => src.ResetCause));
@@ -268,25 +274,25 @@ public static partial class MapSensors
             .ForMember(dest => dest.SoftwareVersion, opt => opt.MapFrom(src => src.SystemSoftwareVersion))
             .ForMember(dest => dest.SettingsVersion, opt => opt.MapFrom(src => src.SystemSettingsVersion));
 
-        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.Version>()
+        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.Version>(MemberList.None)
             .ForMember(dest => dest.HardwareVersion, opt => opt.MapFrom(src => src.HwVer))
             .ForMember(dest => dest.SoftwareVersion, opt => opt.MapFrom(src => src.FwVer));
         #endregion
 
         #region InventoryTemperature
-        p.CreateMap<SDK.Models.IncomingEvents.TemperatureData, Entities.Db.Inventory.InventoryTemperature>()
+        p.CreateMap<SDK.Models.IncomingEvents.TemperatureData, Entities.Db.Inventory.InventoryTemperature>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
-            .ForMember(dest => dest.TemperatureValue, opt => opt.MapFrom(src => src.Value));
+            .ForMember(dest => dest.TemperatureValue, opt => opt.MapFrom(src => Kelvin2Celsius((decimal)src.Value)));
 
         p.CreateMap<Entities.Db.Inventory.InventoryTemperature, SDK.Models.IncomingEvents.TemperatureData>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
-            .ForMember(dest => dest.Value, opt => opt.MapFrom(src => src.TemperatureValue));
+            .ForMember(dest => dest.Value, opt => opt.MapFrom(src => Celsius2Kelvin((decimal)src.TemperatureValue)));
 
-        // As with the other BLE-item maps, only EventTime is taken from the item and Value is
-        // fixed at zero.
+        // Byte 4 is read as whole degrees Celsius, shifted to Kelvin and scaled by 100; a byte of
+        // 25 gives (25 + 273.15) * 100 = 29815. Data needs at least five bytes.
         p.CreateMap<Entities.Db.Inventory.InventoryBleItem, SDK.Models.IncomingEvents.TemperatureData>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
-            .ForMember(dest => dest.Value, opt => opt.MapFrom(src => 0))
+            .ForMember(dest => dest.Value, opt => opt.MapFrom(src => (src.Data[4] + 273.15m) * 100.00m))
             ;
 
         #endregion
