@@ -34,7 +34,7 @@ public class PpeService : IPpeService
     {
         var res = await _sensorIntConditionHelper.GetAsync<PpeStatus, InventorySensorInt>(request, GetConditionByEvent);
         foreach (var item in res.Values)
-            item.AlarmNoDataDuration = _settings.AlarmDelay;
+            item.AlarmNoDataDuration = item.Condition == PpeStatus.Unknown ? _settings.AlarmDelay : int.MaxValue;
         return res;
     }
 
