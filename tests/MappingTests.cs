@@ -31,9 +31,10 @@ public class MappingTests
         battery.Voltage = 0; // the entity keeps no raw voltage
         Assert.Equivalent(battery, Mapper.Map<BatteryData>(b), strict: true);
 
-        var point = new GNSS.Types.DataPoint { EventTime = Ms, Lat = 515_000_000, Lon = -1_234_567, Course = 90 };
+        // Speed is stored as sent; the readers divide it by 1000 into km/h.
+        var point = new GNSS.Types.DataPoint { EventTime = Ms, Lat = 515_000_000, Lon = -1_234_567, Speed = 8500, Course = 90 };
         var l = Mapper.Map<InventoryLocation>(point);
-        Assert.Equal((Time, 51.5, -0.1234567, (ushort)90), (l.EventTime, l.LocationLat, l.LocationLon, l.LocationCourse));
+        Assert.Equal((Time, 51.5, -0.1234567, 8500u, (ushort)90), (l.EventTime, l.LocationLat, l.LocationLon, l.LocationSpeed, l.LocationCourse));
         Assert.Equivalent(point, Mapper.Map<GNSS.Types.DataPoint>(l), strict: true);
 
         var ble = Mapper.Map<InventoryBleItem>(new BleItem { Address = 5, Data = ByteString.CopyFrom(1, 2, 3), Rssi = -70, TimeOffset = 3 });
@@ -50,9 +51,9 @@ public class MappingTests
             (int)s.ShockThresholdNum, (int)s.ShockThresholdLevel));
         Assert.Equivalent(shock, Mapper.Map<ShockData>(s), strict: true);
 
-        var pressure = new PressureData { EventTime = Ms, Value = 101_325, Temperature = 29_315 };
+        var pressure = new PressureData { EventTime = Ms, Value = 102_410, Temperature = 29_315 };
         var p = Mapper.Map<InventoryPressure>(pressure);
-        Assert.Equal((1013.25, 20d), (p.PressureValue, p.PressureTemperature));
+        Assert.Equal((1024.1, 20d), (p.PressureValue, p.PressureTemperature));
         Assert.Equivalent(pressure, Mapper.Map<PressureData>(p), strict: true);
 
         // The device's own minimum is kept and sent back.

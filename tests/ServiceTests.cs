@@ -303,6 +303,7 @@ public class ServiceTests(ClickHouseFixture ch)
             At(new InventoryBattery { BatteryState = ChargeState.Unknown, BatterySoc = 40 }, s, 10));
         await Put(At(new InventoryCondition { Condition = HelmetCondition.ChargeClose }, s, 0), At(new InventoryCondition { Condition = HelmetCondition.ChargeLow }, s, 10));
         await Put(At(new InventoryChargeEvents { Metrics = Metrics.ChargeOn }, s, 1), At(new InventoryChargeEvents { Metrics = Metrics.ChargeLow }, s, 11));
+        await ch.Comments.BulkInsertAsync([At(new Comment { Metrics = Metrics.ChargeOn, Text = "dock 3" }, s, 1)]);
         var service = new ChargeService(new ChargeSettings(), Cond, Line);
 
         var battery = (await service.GetChargeConditionAsync(Cr(s, 5))).Condition;
@@ -314,7 +315,9 @@ public class ServiceTests(ClickHouseFixture ch)
         Assert.Equal([(HelmetCondition.Unknown, M(-5), M(0)), (HelmetCondition.ChargeClose, M(0), M(10)), (HelmetCondition.ChargeLow, M(10), M(30))], Spans(timeline));
         Assert.Equal([(PublicEventType.ChargeLow, M(10))], Kinds(service.GetEventsFromTimeline(timeline)));
         var rows = await _states.GetMetricsAsync<InventoryChargeEvents>(Mr(s, 0, 30));
-        Assert.Equal([(PublicEventType.ChargeOn, M(1)), (PublicEventType.ChargeLow, M(11))], Kinds(service.GetEvents(Er(s, 0, 30), rows)));
+        var events = service.GetEvents(Er(s, 0, 30), rows);
+        Assert.Equal([(PublicEventType.ChargeOn, M(1)), (PublicEventType.ChargeLow, M(11))], Kinds(events));
+        Assert.Equal(("dock 3", null), (events[0].ChargeOn.Comment, events[1].ChargeLow.Comment));
     }
 
     [Fact]
@@ -340,6 +343,7 @@ public class ServiceTests(ClickHouseFixture ch)
             At(new InventoryOnline { OnlineState = OnlineStatus.OutOfRange }, s, 20));
         await Put(At(new InventoryWentOnOff { Metrics = Metrics.WentOffline, LocationGeofences = [] }, s, 10),
             At(new InventoryWentOnOff { Metrics = Metrics.WentOnline, LocationGeofences = [] }, s, 25));
+        await ch.Comments.BulkInsertAsync([At(new Comment { Metrics = Metrics.WentOnline, Text = "back" }, s, 25)]);
         var service = new OnlineService(new OnlineSettings(), Cond, Line);
 
         Assert.Equal(OnlineCondition.Connected, (await service.GetConditionAsync(Cr(s, 5))).Condition);
@@ -350,7 +354,9 @@ public class ServiceTests(ClickHouseFixture ch)
         Assert.Equal([(PublicEventType.HelmetOffline, M(10))], Kinds(service.GetEventsFromTimeline(timeline)));
 
         var rows = await _states.GetMetricsAsync<InventoryWentOnOff>(Mr(s, 0, 30));
-        Assert.Equal([(PublicEventType.HelmetOffline, M(10)), (PublicEventType.HelmetOnline, M(25))], Kinds(service.GetEvents(Er(s, 0, 30), rows)));
+        var events = service.GetEvents(Er(s, 0, 30), rows);
+        Assert.Equal([(PublicEventType.HelmetOffline, M(10)), (PublicEventType.HelmetOnline, M(25))], Kinds(events));
+        Assert.Equal((null, "back"), (events[0].Offline.Comment, events[1].Online.Comment));
     }
 
     [Fact]
@@ -373,10 +379,11 @@ public class ServiceTests(ClickHouseFixture ch)
     public async Task Ppe_PerTypeConditionsTimelinesAndEvents()
     {
         var s = ClickHouseFixture.NewSerial();
-        await Put(At(new InventorySensorInt { SensorIntType = 1, SensorIntState = (int)PpeStatus.On }, s, 0),
+        InventorySensorInt[] rows = [At(new InventorySensorInt { SensorIntType = 1, SensorIntState = (int)PpeStatus.On }, s, 0),
             At(new InventorySensorInt { SensorIntType = 1, SensorIntState = (int)PpeStatus.Off }, s, 10),
             At(new InventorySensorInt { SensorIntType = 2, SensorIntState = (int)PpeStatus.On }, s, -10),
-            At(new InventorySensorInt { SensorIntType = 2, SensorIntState = 0 }, s, 5));
+            At(new InventorySensorInt { SensorIntType = 2, SensorIntState = 0 }, s, 5)];
+        await Put(rows);
         var sensorInts = new SensorIntRepository(ch.Settings, _states);
         var line = Line;
         var service = new PpeService(new PpeSettings(), new SensorIntConditionHelper(sensorInts), new SensorIntTimelineHelper(sensorInts, line), Cond, line);
@@ -389,6 +396,9 @@ public class ServiceTests(ClickHouseFixture ch)
         Assert.Equal([(PpeStatus.Unknown, M(-5), M(0)), (PpeStatus.On, M(0), M(10)), (PpeStatus.Off, M(10), M(20))], Spans(timelines[1]));
         // Each type starts from its own earlier row: type 1 has none, type 2 was on.
         Assert.Equal([(PpeStatus.On, M(-5), M(5)), (PpeStatus.Unknown, M(5), M(20))], Spans(timelines[2]));
+        // The same from rows already loaded, with no earlier row for type 1.
+        var loaded = service.GetTimelines(Er(s, -5, 20, 1, 2), [rows[0], rows[1], rows[3]], [null, rows[2]]);
+        Assert.Equal([Spans(timelines[1]), Spans(timelines[2])], [Spans(loaded[1]), Spans(loaded[2])]);
         var ppeEvents = service.GetEventsFromTimeline(timelines[1], 1).ToArray();
         Assert.Equal([(PublicEventType.PpeOff, M(10))], Kinds(ppeEvents));
         Assert.Equal(1, ppeEvents[0].PpeType);
@@ -402,6 +412,7 @@ public class ServiceTests(ClickHouseFixture ch)
             At(new InventoryOn { OnState = BoolCondition.Busy }, s, 10), At(new InventoryOn { OnState = BoolCondition.Unknown }, s, 20));
         await Put(At(new InventoryPutEvents { Metrics = Metrics.TakeOff, LocationGeofences = [] }, s, 0),
             At(new InventoryPutEvents { Metrics = Metrics.PutOn, LocationGeofences = [] }, s, 10));
+        await ch.Comments.BulkInsertAsync([At(new Comment { Metrics = Metrics.TakeOff, Text = "break" }, s, 0)]);
         var service = new PutOnOffService(new PutOnOffSettings(), Cond, Line);
 
         Assert.Equal(BoolCondition.Busy, (await service.GetConditionAsync(Cr(s, 15))).Condition);
@@ -412,7 +423,9 @@ public class ServiceTests(ClickHouseFixture ch)
             Spans(timeline));
         Assert.Equal([(PublicEventType.TakeOff, M(0)), (PublicEventType.PutOn, M(10))], Kinds(service.GetEventsFromTimeline(timeline)));
         var rows = await _states.GetMetricsAsync<InventoryPutEvents>(Mr(s, 0, 30));
-        Assert.Equal([(PublicEventType.TakeOff, M(0)), (PublicEventType.PutOn, M(10))], Kinds(service.GetEvents(Er(s, 0, 30), rows)));
+        var events = service.GetEvents(Er(s, 0, 30), rows);
+        Assert.Equal([(PublicEventType.TakeOff, M(0)), (PublicEventType.PutOn, M(10))], Kinds(events));
+        Assert.Equal(("break", null), (events[0].TakeOff.Comment, events[1].PutOn.Comment));
     }
 
     // ---- Rules the services rest on ----

@@ -354,6 +354,7 @@ public class StorageTests(ClickHouseFixture ch)
         var t = new DateTimeOffset(2035, 1, 1, 0, 0, 0, TimeSpan.Zero);
         ReportActivityProcessed P(int hour, int geofence) => new() { ProcessedTime = t.AddHours(hour), From = t, To = t.AddMinutes(10), GeofenceId = geofence, Serials = 3 };
         using var repo = new ReportActivityProcessedRepository(ch.Settings, ch.Repo, ch.Helper);
+        Assert.Null(await repo.GetMaxAsync());
         await repo.BulkInsertAsync([P(1, 7), P(2, 8), P(5, 9)]);
         var range = new ReportActivityProcessedRequest { From = t, To = t.AddHours(5) };
 

@@ -102,6 +102,13 @@ public class TrackTests
             [C(1, 1, 10, 20), C(1, 2, 20, 30)],
             [C(1, 4, 40, 50), C(1, 5, 50, 60), C(1, 6, 60, 100)]], Coords(r));
         Assert.Equal([(10, 30), (40, 100)], Spans(r));
+
+        // Unknown points before the first known one draw the track as if they were not there.
+        InventoryPoint[] Known() => [P(10, 1, 1), P(20, 1, 1.5, PointStatus.Waiting), P(30, 1, 3)];
+        var plain = Factory().Create(Req(), null, Known());
+        var led = Factory().Create(Req(), null, [Unknown(0), .. Known()]);
+        Assert.Equal(Coords(plain), Coords(led));
+        Assert.Equal((1, 1), (plain.Stats.NearestPointsCount, led.Stats.NearestPointsCount));
     }
 
     [Fact]

@@ -445,6 +445,7 @@ namespace Server.Helmets.Query.Repository.Concrete
 
                     prev = TrackPointRelation.Create(t, PointStatus.Move);
                     trackList.AddLast(prev);
+                    waitingListProcess = false;
                     continue;
                 }
 

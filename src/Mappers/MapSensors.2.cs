@@ -145,15 +145,15 @@ public static partial class MapSensors
         #endregion
 
         #region InventoryLocation
-        // Stored longitude and latitude are the wire integers divided by geoDecimals, and speed is
-        // divided by speedDecimals. The map at 124 multiplies by the same constants, so both
-        // directions must change together or coordinates will drift on a round trip. Course is
-        // copied without scaling.
+        // Stored longitude and latitude are the wire integers divided by geoDecimals. The map at 124
+        // multiplies by the same constant, so both directions must change together or coordinates
+        // will drift on a round trip. Speed stays the wire integer, which readers divide by
+        // speedDecimals; course is copied without scaling.
         p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.DataPoint, Entities.Db.Inventory.InventoryLocation>(MemberList.None)
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.LocationLon, opt => opt.MapFrom(src => src.Lon / geoDecimals))
             .ForMember(dest => dest.LocationLat, opt => opt.MapFrom(src => src.Lat / geoDecimals))
-            .ForMember(dest => dest.LocationSpeed, opt => opt.MapFrom(src => src.Speed / speedDecimals))
+            .ForMember(dest => dest.LocationSpeed, opt => opt.MapFrom(src => src.Speed))
             .ForMember(dest => dest.LocationCourse, opt => opt.MapFrom(src => src.Course))
             ;
 
@@ -161,7 +161,7 @@ public static partial class MapSensors
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
             .ForMember(dest => dest.Lon, opt => opt.MapFrom(src => src.LocationLon * geoDecimals))
             .ForMember(dest => dest.Lat, opt => opt.MapFrom(src => src.LocationLat * geoDecimals))
-            .ForMember(dest => dest.Speed, opt => opt.MapFrom(src => src.LocationSpeed * speedDecimals))
+            .ForMember(dest => dest.Speed, opt => opt.MapFrom(src => src.LocationSpeed))
             .ForMember(dest => dest.Course, opt => opt.MapFrom(src => src.LocationCourse))
             ;
         #endregion
@@ -195,13 +195,14 @@ public static partial class MapSensors
             .ForMember(dest => dest.PressureValue, opt => opt.MapFrom(src => src.Value / 100D))
             ;
 
-        // This reverses the /100 scaling from 151. The uint cast truncates toward zero, so a
-        // stored 1013.259 goes back out as 101325, not 101326. A value that came from the wire
-        // round-trips exactly only when it has at most two decimals.
+        // This reverses the /100 scaling from 151. The decimal keeps the double's shortest digits and
+        // the uint cast truncates toward zero, so a stored 1013.259 goes back out as 101325, not
+        // 101326. A value that came from the wire round-trips exactly only when it has at most two
+        // decimals.
         p.CreateMap<Entities.Db.Inventory.InventoryPressure, SDK.Models.IncomingEvents.PressureData>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Encode(src.EventTime)))
             .ForMember(dest => dest.Temperature, opt => opt.MapFrom(src => Celsius2Kelvin((decimal)src.PressureTemperature)))
-            .ForMember(dest => dest.Value, opt => opt.MapFrom(src => (uint)(src.PressureValue * 100D)));
+            .ForMember(dest => dest.Value, opt => opt.MapFrom(src => (uint)((decimal)src.PressureValue * 100M)));
         #endregion
 
         #region InventorySatInfo

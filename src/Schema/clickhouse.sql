@@ -363,7 +363,7 @@ ORDER BY (Serial, GeofenceId, `From`);
 
 CREATE TABLE IF NOT EXISTS report.ActivityProcessed
 (
-    ProcessedTime DateTime64(3, 'UTC'),
+    ProcessedTime Nullable(DateTime64(3, 'UTC')),
     ReceivedTime DateTime64(3, 'UTC'),
     `From` DateTime64(3, 'UTC'),
     `To` DateTime64(3, 'UTC'),
@@ -372,7 +372,7 @@ CREATE TABLE IF NOT EXISTS report.ActivityProcessed
     EventTime DateTime64(3, 'UTC')
 )
 ENGINE = MergeTree
-ORDER BY (ProcessedTime, EventTime);
+ORDER BY EventTime;
 
 CREATE TABLE IF NOT EXISTS broker.Company
 (

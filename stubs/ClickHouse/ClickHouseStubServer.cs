@@ -313,7 +313,9 @@ public sealed class ClickHouseStubServer : IDisposable
                 types = Enumerable.Range(0, r.FieldCount).Select(i =>
                 {
                     var net = r.GetFieldType(i);
-                    return t.Types.GetValueOrDefault(names[i]) ?? t.Tables.Select(x => x.Find(names[i], net)).FirstOrDefault(x => x != null) ?? ChType.FromNet(net);
+                    // MAX of a column has the column's type, so a Nullable column gives NULL over no rows.
+                    var col = Regex.Match(names[i], @"^max\(""?(\w+)""?\)$", I) is { Success: true } mx ? mx.Groups[1].Value : names[i];
+                    return t.Types.GetValueOrDefault(names[i]) ?? t.Tables.Select(x => x.Find(col, net)).FirstOrDefault(x => x != null) ?? ChType.FromNet(net);
                 }).ToArray();
                 while (r.Read())
                 {

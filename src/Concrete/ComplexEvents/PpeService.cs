@@ -41,9 +41,9 @@ public class PpeService : IPpeService
     public Dictionary<int, HelmetConditionItemResponse<PpeStatus>> GetCondition(IGenericConditionRequest request, InventorySensorInt[] events)
     {
         // The latest reading of each requested type decides its condition.
-        return (request?.TypesRange ?? []).Distinct().ToDictionary(type => type,
+        return request.TypesRange.Distinct().ToDictionary(type => type,
             type => _conditionHelper.Get<PpeStatus, InventorySensorInt>(request,
-                events?.Where(x => x.SensorIntType == type).MaxBy(x => x.EventTime), _settings.AlarmDelay, GetConditionByEvent));
+                events.Where(x => x.SensorIntType == type).MaxBy(x => x.EventTime), _settings.AlarmDelay, GetConditionByEvent));
     }
 
     public Task<Dictionary<int, AnalogTimelinesResponse.Item<PpeStatus>[]>> GetTimelinesAsync(IGenericEventsRequest eventsRequest)
@@ -53,7 +53,7 @@ public class PpeService : IPpeService
 
     public Dictionary<int, AnalogTimelinesResponse.Item<PpeStatus>[]> GetTimelines(IGenericEventsRequest eventsRequest, InventorySensorInt[] events, InventorySensorInt[] prevEvents)
     {
-        return _sensorIntTimelineHelper.GetTimeline(eventsRequest, events, prevEvents ?? [], GetConditionByEventPair);
+        return _sensorIntTimelineHelper.GetTimeline(eventsRequest, events, prevEvents, GetConditionByEventPair);
     }
 
     public IEnumerable<HelmetAnyTypeEventProperties> GetEventsFromTimeline(IEnumerable<AnalogTimelinesResponse.Item<PpeStatus>> periods, int ppeType)

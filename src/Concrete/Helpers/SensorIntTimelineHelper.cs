@@ -74,7 +74,7 @@ public class SensorIntTimelineHelper: ISensorIntTimelineHelper
             var typeEvents = events.Where(x=>x.SensorIntType==type).OrderBy(x=>x.EventTime).ToArray();
             // Only the first matching entry is used as the seed, so prevEvents should hold at most
             // one per type.
-            var prev = prevEvents.Where(x=>x.SensorIntType==type).FirstOrDefault();
+            var prev = prevEvents.Where(x=>x?.SensorIntType==type).FirstOrDefault();
             
             timelines[type] = _timeline.GetTimeline(request, typeEvents, prev, getConditionByEvent);
         }

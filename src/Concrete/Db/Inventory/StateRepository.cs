@@ -190,6 +190,15 @@ public class StateRepository : ClickhouseConnection, IStateRepository, IBulkInse
             case nameof(InventoryTakeOff):
                 await ApplyCommentsAsync(items as IEnumerable<InventoryTakeOff> ?? []);
                 break;
+            case nameof(InventoryChargeEvents):
+                await ApplyCommentsAsync(items as IEnumerable<InventoryChargeEvents> ?? []);
+                break;
+            case nameof(InventoryWentOnOff):
+                await ApplyCommentsAsync(items as IEnumerable<InventoryWentOnOff> ?? []);
+                break;
+            case nameof(InventoryPutEvents):
+                await ApplyCommentsAsync(items as IEnumerable<InventoryPutEvents> ?? []);
+                break;
             case nameof(InventoryState):
                 await ApplyCommentsAsync(items as IEnumerable<InventoryState> ?? []);
                 break;
