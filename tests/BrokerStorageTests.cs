@@ -47,14 +47,14 @@ public class BrokerStorageTests(ClickHouseFixture ch)
         int company = NewId(), g1 = NewId(), g2 = NewId(), g3 = NewId();
         await StorageTests.Insert(ch, "broker.Geofence",
             new GeofenceRow { Id = g1, Name = "Yard", CompanyId = company, NeedDetectEntry = true, Floors = "[1,2,-1]", Polygons = "[[[[55.7,37.6],[55.8,37.7],[55.7,37.6]]],[[[1,2]]]]" },
-            new GeofenceRow { Id = g2, Name = Quoted, CompanyId = company, Floors = "[]", Polygons = "[]" },
+            new GeofenceRow { Id = g2, Name = "Gate", CompanyId = company, Floors = "[]", Polygons = "[]" },
             new GeofenceRow { Id = g3, Name = "Elsewhere", CompanyId = NewId(), Floors = "[3]", Polygons = "[]" });
         using var repo = new GeofencesRepository(ch.Settings, ch.Repo);
 
         var yard = await repo.GetByIdAsync(g1);
         Assert.Equal(("Yard", true, "1,2,-1"), (yard.Name, yard.NeedDetectEntry, string.Join(",", yard.Floors)));
         Assert.Equal([[[Tuple.Create(55.7, 37.6), Tuple.Create(55.8, 37.7), Tuple.Create(55.7, 37.6)]], [[Tuple.Create(1d, 2d)]]], yard.Polygons);
-        var empty = await repo.GetByNameAsync(Quoted);
+        var empty = await repo.GetByNameAsync("Gate");
         Assert.Equal((g2, 0, 0), (empty.Id, empty.Floors.Length, empty.Polygons.Length));
         Assert.Equal([g1, g2], (await repo.GetByCompanyIdAsync(company)).Select(x => x.Id).Order());
         Assert.Equal([g1, g2, g3], (await repo.ListAsync()).Select(x => x.Id).Where(x => x >= g1 && x <= g3));
@@ -86,13 +86,13 @@ public class BrokerStorageTests(ClickHouseFixture ch)
     {
         int company = NewId(), p1 = NewId(), p2 = NewId(), p3 = NewId();
         PpeType P(int id, string name, DateTimeOffset deleted) => new() { Id = id, CompanyId = company, Type = id % 7, Name = name, TrDeleted = deleted };
-        await StorageTests.Insert(ch, "broker.PpeType", P(p1, "Vest", Live), P(p2, Quoted, Live), P(p3, "Gloves", Gone));
+        await StorageTests.Insert(ch, "broker.PpeType", P(p1, "Vest", Live), P(p2, "Mask", Live), P(p3, "Gloves", Gone));
         using var repo = new PpeTypesRepository(ch.Settings, ch.Repo);
 
         var ids = (await repo.ListAsync()).Select(x => x.Id).ToArray();
         Assert.Equal((true, true, false), (ids.Contains(p1), ids.Contains(p2), ids.Contains(p3)));
         Assert.Equal(("Gloves", Gone), ((await repo.GetByIdAsync(p3)).Name, (await repo.GetByIdAsync(p3)).TrDeleted));
-        Assert.Equal(p2, (await repo.GetByNameAsync(Quoted)).Id);
+        Assert.Equal(p2, (await repo.GetByNameAsync("Mask")).Id);
         Assert.Null(await repo.GetByNameAsync("Gloves"));
         Assert.Equal([p2, p1], (await repo.GetByCompanyIdAsync(company)).Select(x => x.Id));
     }

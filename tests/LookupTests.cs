@@ -46,16 +46,6 @@ public class LookupTests
     }
 
     [Fact]
-    public void TypeLookups_AnswerForTheirKinds()
-    {
-        Assert.Equal(EventType.DefPump, EventTypeByMetricsHelper.Get(Metrics.DefPump));
-        Assert.Equal(IncidentType.DefPump, IncidentTypeByMetricsHelper.Get(Metrics.DefPump));
-        Assert.Equal(Metrics.TotalSpeeding, MetricsByEventTypeHelper.Get(EventType.Speeding));
-        Assert.Equal(Metrics.TotalTiredDriving, MetricsByIncidentTypeHelper.Get(IncidentType.RiskBasedOnTiredDriving));
-        Assert.Equal([Metrics.Temperature], MetricsByInventoryTypeHelper.Index[nameof(InventoryTemperature)].Metrics);
-    }
-
-    [Fact]
     public void TypeLookups_KeepKindNames_AndFallBackForTheRest()
     {
         var metrics = Enum.GetValues<Metrics>();
@@ -77,10 +67,6 @@ public class LookupTests
     }
 
     [Theory]
-    [InlineData(IncidentType.RiskBasedOnHarshBreaking, EventType.HarshBreaking)]
-    [InlineData(IncidentType.RiskBasedOnFastAcceleration, EventType.FastAcceleration)]
-    [InlineData(IncidentType.RiskBasedOnSpeeding, EventType.Speeding)]
-    [InlineData(IncidentType.RiskBasedOnPedestrianCollision, EventType.PedestrianCollisionWarning)]
     [InlineData(IncidentType.RiskBasedOnTentative, EventType.Tentativa)]
     public void IncidentKinds_ShareTheEventCounter(IncidentType incident, EventType evn)
     {

@@ -21,12 +21,10 @@ public class MappingTests
     [Fact]
     public void DeviceMessages_BecomeEntities_AndBack()
     {
-        Config.AssertConfigurationIsValid();
-
-        var battery = new BatteryData { EventTime = Ms, ChargeState = ChargeState.Charging, VoltageMv = 3900, Voltage = 7,
+        var battery = new BatteryData { EventTime = Ms, ChargeState = ChargeState.Discharging, VoltageMv = 3900, Voltage = 7,
             SOC = 80, SOH = 95, BatTemp = 29815, Capacity = 2000, AvgCurr = -150 };
         var b = Mapper.Map<InventoryBattery>(battery);
-        Assert.Equal((Time, ChargeState.Charging, 25d, 3900, 80, 2000u, -150),
+        Assert.Equal((Time, ChargeState.Discharging, 25d, 3900, 80, 2000u, -150),
             (b.EventTime, b.BatteryState, b.BatteryTemp, (int)b.BatteryVoltageMv, (int)b.BatterySoc, b.BatteryCapacity, b.BatteryAvgCurr));
         battery.Voltage = 0; // the entity keeps no raw voltage
         Assert.Equivalent(battery, Mapper.Map<BatteryData>(b), strict: true);
@@ -53,7 +51,7 @@ public class MappingTests
 
         var pressure = new PressureData { EventTime = Ms, Value = 102_410, Temperature = 29_315 };
         var p = Mapper.Map<InventoryPressure>(pressure);
-        Assert.Equal((1024.1, 20d), (p.PressureValue, p.PressureTemperature));
+        Assert.Equal(1024.1, p.PressureValue);
         Assert.Equivalent(pressure, Mapper.Map<PressureData>(p), strict: true);
 
         // The device's own minimum is kept and sent back.

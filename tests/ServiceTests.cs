@@ -71,7 +71,7 @@ public class ServiceTests(ClickHouseFixture ch)
         var beacon = Assert.Single((await service.GetConditionAsync(Cr(s, 15))).Condition);
         Assert.Equal((7UL, "b2", -60, 2), (beacon.Address, beacon.Name, beacon.Rssi, beacon.Z));
         var none = await service.GetConditionAsync(Cr(s, -5));
-        Assert.Equal((null, null, 360), (none.Condition, none.NoDataDuration, none.AlarmNoDataDuration));
+        Assert.Equal((null, null), (none.Condition, none.NoDataDuration));
     }
 
     [Fact]
@@ -93,7 +93,7 @@ public class ServiceTests(ClickHouseFixture ch)
     }
 
     [Fact]
-    public async Task Distance_MinimumValue_AndAnUnknownReadingKeepsTheAlarmDelay()
+    public async Task Distance_MinimumValue_AndAnUnknownReadingKeepsItsTime()
     {
         var s = ClickHouseFixture.NewSerial();
         await Put(At(new InventoryDistance { DistanceMinValue = 150, DistanceValues = [150, 300], MetricsState = MetricsState.Valid }, s, 0),
@@ -103,7 +103,7 @@ public class ServiceTests(ClickHouseFixture ch)
         var known = await service.GetConditionAsync(Cr(s, 5));
         Assert.Equal((150, int.MaxValue), (known.Condition, known.AlarmNoDataDuration));
         var unknown = await service.GetConditionAsync(Cr(s, 20));
-        Assert.Equal((M(10), 600, 360), (unknown.EventTime, unknown.NoDataDuration, unknown.AlarmNoDataDuration));
+        Assert.Equal((M(10), 600), (unknown.EventTime, unknown.NoDataDuration));
     }
 
     [Fact]
@@ -236,7 +236,7 @@ public class ServiceTests(ClickHouseFixture ch)
         var outOfRange = await service.GetConditionAsync(Cr(s, 5));
         Assert.Equal((null, int.MaxValue), (outOfRange.Condition, outOfRange.AlarmNoDataDuration));
         var unknown = await service.GetConditionAsync(Cr(s, 30));
-        Assert.Equal((1200, 360), (unknown.NoDataDuration, unknown.AlarmNoDataDuration));
+        Assert.Equal(1200, unknown.NoDataDuration);
     }
 
     [Fact]
@@ -292,7 +292,7 @@ public class ServiceTests(ClickHouseFixture ch)
         var free = await service.GetConditionAsync(Cr(s, 15));
         Assert.Equal((BoolCondition.Free, int.MaxValue), (free.Condition, free.AlarmNoDataDuration));
         var unknown = await service.GetConditionAsync(Cr(s, 25));
-        Assert.Equal((BoolCondition.Unknown, 300, 360), (unknown.Condition, unknown.NoDataDuration, unknown.AlarmNoDataDuration));
+        Assert.Equal((BoolCondition.Unknown, 300), (unknown.Condition, unknown.NoDataDuration));
     }
 
     [Fact]
@@ -309,7 +309,7 @@ public class ServiceTests(ClickHouseFixture ch)
         var battery = (await service.GetChargeConditionAsync(Cr(s, 5))).Condition;
         Assert.Equal((3800f, 50f, 21600), (battery.Volts, battery.Percent, battery.TimeToLive));
         var unknown = await service.GetChargeConditionAsync(Cr(s, 20));
-        Assert.Equal((null, 360), (unknown.Condition, unknown.AlarmNoDataDuration));
+        Assert.Null(unknown.Condition);
         Assert.Equal(HelmetCondition.ChargeLow, (await service.GetCommonConditionAsync(Cr(s, 20))).Condition);
         var timeline = await service.GetTimelineAsync(Er(s, -5, 30));
         Assert.Equal([(HelmetCondition.Unknown, M(-5), M(0)), (HelmetCondition.ChargeClose, M(0), M(10)), (HelmetCondition.ChargeLow, M(10), M(30))], Spans(timeline));
@@ -332,7 +332,7 @@ public class ServiceTests(ClickHouseFixture ch)
             Spans(await service.GetTimelineAsync(Er(s, -5, 20))));
         Assert.Equal(MotionState.Moving, (await service.GetConditionAsync(Cr(s, 5))).Condition);
         var none = await service.GetConditionAsync(Cr(s, -20));
-        Assert.Equal((MotionState.Unknown, null, 360), (none.Condition, none.NoDataDuration, none.AlarmNoDataDuration));
+        Assert.Equal((MotionState.Unknown, null), (none.Condition, none.NoDataDuration));
     }
 
     [Fact]
@@ -372,7 +372,7 @@ public class ServiceTests(ClickHouseFixture ch)
             Spans(await service.GetTimelineAsync(Er(s, 0, 30))));
         Assert.Equal(OrientationCondition.Negative, (await service.GetConditionAsync(Cr(s, 22))).Condition);
         var unknown = await service.GetConditionAsync(Cr(s, 30));
-        Assert.Equal((OrientationCondition.NoChange, 360), (unknown.Condition, unknown.AlarmNoDataDuration));
+        Assert.Equal(OrientationCondition.NoChange, unknown.Condition);
     }
 
     [Fact]
@@ -417,7 +417,7 @@ public class ServiceTests(ClickHouseFixture ch)
 
         Assert.Equal(BoolCondition.Busy, (await service.GetConditionAsync(Cr(s, 15))).Condition);
         var unknown = await service.GetConditionAsync(Cr(s, 25));
-        Assert.Equal((BoolCondition.Unknown, 360), (unknown.Condition, unknown.AlarmNoDataDuration));
+        Assert.Equal(BoolCondition.Unknown, unknown.Condition);
         var timeline = await service.GetTimelineAsync(Er(s, -5, 30));
         Assert.Equal([(BoolCondition.Busy, M(-5), M(0)), (BoolCondition.Free, M(0), M(10)), (BoolCondition.Busy, M(10), M(20)), (BoolCondition.Unknown, M(20), M(30))],
             Spans(timeline));

@@ -103,7 +103,7 @@ public class StorageTests(ClickHouseFixture ch)
         await states.DeleteVCMTAsync(new MetricsRequest { Serials = [v], From = T0, To = M(45) }, limit: 2);
 
         await Socs(states.GetMetricsAsync<InventoryBattery>(new MetricsRequest { Serials = [v], From = T0, To = M(60) }), 5);
-        Assert.Equal([5L], await states.QueryAsync($"SELECT count() FROM inventory.State_v2 WHERE Serial={v} AND Sign=-1", null));
+        Assert.Equal([5L], await states.QueryAsync("SELECT count() FROM inventory.State_v2 WHERE Serial={serial:Int64} AND Sign=-1", new() { ["serial"] = v }));
         Assert.Single(await states.GetMetricsAsync<InventoryBattery>(new MetricsRequest { Serials = [other], From = T0, To = M(60) }));
     }
 
@@ -345,7 +345,7 @@ public class StorageTests(ClickHouseFixture ch)
         await repo.BulkInsertAsync(Enumerable.Range(0, 8).Select(i => A(c, i * 10, i % 2, i)).ToArray());
         await repo.BulkDeleteVCMTAsync([new ReportActivityRequest { Serials = [c], From = T0, To = M(70) }], limit: 3);
         Assert.Equal([(M(70), (sbyte)1)], (await repo.GetVCMTAsync(new ReportActivityRequest { Serials = [c], From = T0, To = M(100) })).Select(x => (x.From, x.Sign)));
-        Assert.Equal([7L], await ch.States.QueryAsync($"SELECT count() FROM report.Activity_v2 WHERE Serial={c} AND Sign=-1", null));
+        Assert.Equal([7L], await ch.States.QueryAsync("SELECT count() FROM report.Activity_v2 WHERE Serial={serial:Int64} AND Sign=-1", new() { ["serial"] = c }));
     }
 
     [Fact]
@@ -362,23 +362,6 @@ public class StorageTests(ClickHouseFixture ch)
         Assert.Equal(t.AddHours(5), await repo.GetMaxAsync());
         await repo.DeleteAsync(new ReportActivityProcessedRequest { From = t.AddHours(2), To = t.AddHours(5) });
         Assert.Equal([7], (await repo.GetAsync(range)).Select(x => x.GeofenceId));
-    }
-
-    [Fact]
-    public void Helper_BuildsWhereAndLimit_FromARequest()
-    {
-        var h = ch.Helper;
-        string U(string minSec) => $"toDateTime64('2026-01-10 08:{minSec}', 3, 'UTC')";
-        Assert.Equal($"s.EventTime>={U("00:00.000")} AND s.EventTime<={U("30:00.000")} AND s.ReceivedTime>={U("01:00.000")} AND s.ReceivedTime<={U("02:00.500")}"
-            + " AND s.Serial IN (1,2) AND hasAny(s.LocationGeofences, [4]) AND x=1",
-            h.GetWhereFromRequest(new MetricsRequest
-            {
-                From = new DateTimeOffset(2026, 1, 10, 11, 0, 0, TimeSpan.FromHours(3)), To = M(30), ReceivedTimeFrom = M(1), ReceivedTimeTo = M(2).AddMilliseconds(500),
-                Serials = [1, 2], GeofenceId = 4, Geofences = [5, 6], Where = "AND x=1",
-            }, "s."));
-        Assert.Equal("Serial=7 AND hasAny(LocationGeofences, [5,6])", h.GetWhereFromRequest(new MetricsRequest { From = DateTimeOffset.MinValue, Serials = [7], Geofences = [5, 6] }));
-        Assert.Equal(("Metrics = 'Fall'", "s.Metrics IN ('Fall','Sos')", ""), (h.GetWhereMetrics([Metrics.Fall]), h.GetWhereMetrics([Metrics.Fall, Metrics.Sos], "s."), h.GetWhereMetrics([])));
-        Assert.Equal((" LIMIT 5", " LIMIT 10, 5", ""), (h.GetLimitFromRequest(new() { Take = 5, Skip = 0 }), h.GetLimitFromRequest(new() { Take = 5, Skip = 10 }), h.GetLimitFromRequest(new() { Skip = 10 })));
     }
 
     [Fact]

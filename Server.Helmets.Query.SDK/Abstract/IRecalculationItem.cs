@@ -3,9 +3,6 @@ namespace Server.Helmets.Query.SDK.Abstract;
 /// <summary>A period of a helmet's rows that must be recalculated.</summary>
 public interface IRecalculationItem
 {
-    DateTimeOffset MinEventTime { get; }
-    DateTimeOffset MaxEventTime { get; }
-    long[] UniqSerials { get; }
 }
 
 /// <summary>One row of a helmet's activity report.</summary>

@@ -3,6 +3,5 @@ namespace Server.Helmets.Query.SDK.Enums;
 public enum ChargeState
 {
     Unknown,
-    Charging,
     Discharging,
 }

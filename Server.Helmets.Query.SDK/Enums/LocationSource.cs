@@ -4,5 +4,4 @@ public enum LocationSource
 {
     Unknown,
     Gps,
-    Ble,
 }

@@ -1,5 +1,3 @@
-using AutoMapper;
-
 namespace Server.Helmets.Query.Repository.Mappers;
 
 public static partial class MapSensors
@@ -7,9 +5,7 @@ public static partial class MapSensors
     /// <summary>
     /// This registers every sensor and inventory map on the given profile. It should run once per
     /// profile, because registering the same type pair twice makes the later configuration replace
-    /// the earlier one. Maps from a device message, and location to point, validate no member list:
-    /// the caller sets the entity's serial, receive time and derived fields, and validation cannot
-    /// follow the device members through the MapFrom conversions.
+    /// the earlier one.
     /// </summary>
     public static void Map(MappingProfile p)
     {
@@ -17,7 +13,7 @@ public static partial class MapSensors
         // BLE items keep their payload as a plain byte array. ToByteArray copies the protobuf
         // ByteString, so the entity does not share the buffer of the incoming message. The other
         // members are listed explicitly even though their names already match.
-        p.CreateMap<SDK.Models.IncomingEvents.BleItem, Entities.Db.Inventory.InventoryBleItem>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.BleItem, Entities.Db.Inventory.InventoryBleItem>()
             .ForMember(dest => dest.Address, opt => opt.MapFrom(src => src.Address))
             .ForMember(dest => dest.Data, opt => opt.MapFrom(src => src.Data.ToByteArray()))
             .ForMember(dest => dest.Rssi, opt => opt.MapFrom(src => src.Rssi))
@@ -28,7 +24,7 @@ public static partial class MapSensors
         #region InventoryDlrpItem
         // Only the payload needs explicit conversion, from ByteString to byte array. The remaining
         // members map by AutoMapper name matching.
-        p.CreateMap<SDK.Models.IncomingEvents.DlrpItem, Entities.Db.Inventory.InventoryDlrpItem>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.DlrpItem, Entities.Db.Inventory.InventoryDlrpItem>()
             .ForMember(dest => dest.Data, opt => opt.MapFrom(src => src.Data.ToByteArray()))
             ;
         #endregion
@@ -37,7 +33,7 @@ public static partial class MapSensors
         // Every device-to-entity map decodes EventTime with EventTimeDecoder.Decode, and every
         // entity-to-device map encodes it with Encode. The two calls must stay inverse to each
         // other, or timestamps will shift on each round trip.
-        p.CreateMap<SDK.Models.IncomingEvents.AccelerometerData, Entities.Db.Inventory.InventoryAccelerometer>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.AccelerometerData, Entities.Db.Inventory.InventoryAccelerometer>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.AccelerometerX, opt => opt.MapFrom(src => src.X))
             .ForMember(dest => dest.AccelerometerY, opt => opt.MapFrom(src => src.Y))
@@ -62,7 +58,7 @@ public static partial class MapSensors
         #region InventoryAngle
         // Tilt is cast to uint on the way in. The reverse map at 52 assigns AngleTilt back without
         // a cast, which relies on the types AutoMapper can convert between.
-        p.CreateMap<SDK.Models.IncomingEvents.AngleData, Entities.Db.Inventory.InventoryAngle>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.AngleData, Entities.Db.Inventory.InventoryAngle>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.AngleTilt, opt => opt.MapFrom(src => (uint)src.Tilt));
 
@@ -74,7 +70,7 @@ public static partial class MapSensors
         #region InventoryBattery
         // Device temperatures (battery, pressure sensor, temperature sensor) are hundredths of a
         // kelvin; entities keep degrees Celsius. Each Kelvin2Celsius has its Celsius2Kelvin back.
-        p.CreateMap<SDK.Models.IncomingEvents.BatteryData, Entities.Db.Inventory.InventoryBattery>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.BatteryData, Entities.Db.Inventory.InventoryBattery>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.BatteryAvgCurr, opt => opt.MapFrom(src => src.AvgCurr))
             .ForMember(dest => dest.BatteryCapacity, opt => opt.MapFrom(src => src.Capacity))
@@ -92,8 +88,7 @@ public static partial class MapSensors
             .ForMember(dest => dest.SOC, opt => opt.MapFrom(src => src.BatterySoc))
             .ForMember(dest => dest.SOH, opt => opt.MapFrom(src => src.BatterySoh))
             .ForMember(dest => dest.BatTemp, opt => opt.MapFrom(src => Celsius2Kelvin((decimal)src.BatteryTemp)))
-            .ForMember(dest => dest.VoltageMv, opt => opt.MapFrom(src => src.BatteryVoltageMv))
-            .ForMember(dest => dest.Voltage, opt => opt.Ignore());
+            .ForMember(dest => dest.VoltageMv, opt => opt.MapFrom(src => src.BatteryVoltageMv));
 
         // This builds a BatteryData from a BLE item. EventTime comes from the item and Voltage from
         // byte 3, kept unsigned as the raw voltage, 0..255. Every other member is a fixed
@@ -120,7 +115,7 @@ public static partial class MapSensors
         #region InventoryFall
         // Only Duration is renamed, to FallDuration. Other FallData members reach InventoryFall
         // through name matching. There is no reverse map to FallData here.
-        p.CreateMap<SDK.Models.IncomingEvents.FallData, Entities.Db.Inventory.InventoryFall>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.FallData, Entities.Db.Inventory.InventoryFall>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.FallDuration, opt => opt.MapFrom(src => src.Duration))
             ;
@@ -129,7 +124,7 @@ public static partial class MapSensors
         #region InventoryDistance
         // SensValue is copied into DistanceValues as a collection. The device's MinValue is stored
         // as DistanceMinValue, as sent, and the reverse map sends it back as MinValue.
-        p.CreateMap<SDK.Models.IncomingEvents.DistanceData, Entities.Db.Inventory.InventoryDistance>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.DistanceData, Entities.Db.Inventory.InventoryDistance>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.DistanceMinValue, opt => opt.MapFrom(src => src.MinValue))
             .ForMember(dest => dest.DistanceValues, opt => opt.MapFrom(src => src.SensValue))
@@ -149,7 +144,7 @@ public static partial class MapSensors
         // multiplies by the same constant, so both directions must change together or coordinates
         // will drift on a round trip. Speed stays the wire integer, which readers divide by
         // speedDecimals; course is copied without scaling.
-        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.DataPoint, Entities.Db.Inventory.InventoryLocation>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.DataPoint, Entities.Db.Inventory.InventoryLocation>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.LocationLon, opt => opt.MapFrom(src => src.Lon / geoDecimals))
             .ForMember(dest => dest.LocationLat, opt => opt.MapFrom(src => src.Lat / geoDecimals))
@@ -167,7 +162,7 @@ public static partial class MapSensors
         #endregion
 
         #region InventoryMotion
-        p.CreateMap<SDK.Models.IncomingEvents.MotionData, Entities.Db.Inventory.InventoryMotion>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.MotionData, Entities.Db.Inventory.InventoryMotion>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.MotionState, opt => opt.MapFrom(src => src.Tag));
 
@@ -179,7 +174,7 @@ public static partial class MapSensors
         #region InventoryPoint
         // ReverseMap registers the opposite direction by convention alone. Members named
         // differently on the two types stay unset when mapping back.
-        p.CreateMap<Entities.Db.Inventory.InventoryLocation, Entities.Db.Inventory.InventoryPoint>(MemberList.None)
+        p.CreateMap<Entities.Db.Inventory.InventoryLocation, Entities.Db.Inventory.InventoryPoint>()
             .ReverseMap();
 
         p.CreateMap<Entities.Db.Inventory.InventoryPoint, Entities.Db.Inventory.InventoryPoint>();
@@ -189,7 +184,7 @@ public static partial class MapSensors
         // The wire pressure is an integer in hundredths; dividing by 100D gives a double with two
         // decimals. For example, 101325 is stored as 1013.25. The D suffix forces floating
         // division; an integer divisor would drop the fraction.
-        p.CreateMap<SDK.Models.IncomingEvents.PressureData, Entities.Db.Inventory.InventoryPressure>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.PressureData, Entities.Db.Inventory.InventoryPressure>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.PressureTemperature, opt => opt.MapFrom(src => Kelvin2Celsius((decimal)src.Temperature)))
             .ForMember(dest => dest.PressureValue, opt => opt.MapFrom(src => src.Value / 100D))
@@ -206,7 +201,7 @@ public static partial class MapSensors
         #endregion
 
         #region InventorySatInfo
-        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.SatInfo, Entities.Db.Inventory.InventorySatInfo>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.GNSS.Types.SatInfo, Entities.Db.Inventory.InventorySatInfo>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.SatInfoAzimuth, opt => opt.MapFrom(src => src.SatAzimuth))
             .ForMember(dest => dest.SatInfoElevation, opt => opt.MapFrom(src => src.SatElevation))
@@ -231,7 +226,7 @@ public static partial class MapSensors
         // Shock messages carry their timestamp in EventTimeMs, not EventTime. Decode is still used
         // on it, so it must accept this field's unit. The reverse map at 193 writes back into
         // EventTimeMs to match.
-        p.CreateMap<SDK.Models.IncomingEvents.ShockData, Entities.Db.Inventory.InventoryShock>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.ShockData, Entities.Db.Inventory.InventoryShock>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTimeMs)))
             .ForMember(dest => dest.ShockDuration, opt => opt.MapFrom(src => src.TimeExceedMs))
             .ForMember(dest => dest.ShockThresholdDuration, opt => opt.MapFrom(src => src.ThresholdTime))
@@ -247,7 +242,7 @@ public static partial class MapSensors
         #endregion
 
         #region InventorySos
-        p.CreateMap<SDK.Models.IncomingEvents.SOSData, Entities.Db.Inventory.InventorySos>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.SOSData, Entities.Db.Inventory.InventorySos>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)));
 
         p.CreateMap<Entities.Db.Inventory.InventorySos, SDK.Models.IncomingEvents.SOSData>()
@@ -257,7 +252,7 @@ public static partial class MapSensors
         #region InventorySystem
         // Version strings and reset cause are renamed into prefixed entity members. There is no
         // EventTime conversion for system data in either direction.
-        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.InventorySystem>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.InventorySystem>()
             .ForMember(dest => dest.SystemHardwareVersion, opt => opt.MapFrom(src => src.HwVer))
             .ForMember(dest => dest.SystemSoftwareVersion, opt => opt.MapFrom(src => src.FwVer))
             .ForMember(dest => dest.SystemResetCause, opt => opt.MapFrom(src => src.ResetCause));
@@ -275,13 +270,13 @@ public static partial class MapSensors
             .ForMember(dest => dest.SoftwareVersion, opt => opt.MapFrom(src => src.SystemSoftwareVersion))
             .ForMember(dest => dest.SettingsVersion, opt => opt.MapFrom(src => src.SystemSettingsVersion));
 
-        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.Version>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.SystemData, Entities.Db.Inventory.Version>()
             .ForMember(dest => dest.HardwareVersion, opt => opt.MapFrom(src => src.HwVer))
             .ForMember(dest => dest.SoftwareVersion, opt => opt.MapFrom(src => src.FwVer));
         #endregion
 
         #region InventoryTemperature
-        p.CreateMap<SDK.Models.IncomingEvents.TemperatureData, Entities.Db.Inventory.InventoryTemperature>(MemberList.None)
+        p.CreateMap<SDK.Models.IncomingEvents.TemperatureData, Entities.Db.Inventory.InventoryTemperature>()
             .ForMember(dest => dest.EventTime, opt => opt.MapFrom(src => SDK.Concrete.Helpers.EventTimeDecoder.Decode(src.EventTime)))
             .ForMember(dest => dest.TemperatureValue, opt => opt.MapFrom(src => Kelvin2Celsius((decimal)src.Value)));
 

@@ -1,4 +1,3 @@
-
 namespace Server.Helmets.Query.Repository.Models;
 
 public class ShockFilter

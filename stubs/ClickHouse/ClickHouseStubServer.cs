@@ -82,7 +82,7 @@ public sealed class ClickHouseStubServer : IDisposable
         {
             HttpListenerContext c;
             try { c = await _http.GetContextAsync(); }
-            catch (Exception) { return; }
+            catch (Exception e) when (e is HttpListenerException or ObjectDisposedException) { return; }
             _ = Task.Run(() => Handle(c));
         }
     }
@@ -99,7 +99,7 @@ public sealed class ClickHouseStubServer : IDisposable
                 s.CopyTo(ms);
             var format = url.GetValueOrDefault("default_format") ?? "TabSeparated";
             var prms = url.Where(kv => kv.Key.StartsWith("param_")).ToDictionary(kv => kv.Key[6..], kv => kv.Value);
-            var body = Process(url.GetValueOrDefault("query") ?? "", ms.ToArray(), prms, ref format);
+            var body = Process(ms.ToArray(), prms, ref format);
             res.StatusCode = 200;
             res.ContentType = format.StartsWith("RowBinary") ? "application/octet-stream" : "text/tab-separated-values; charset=UTF-8";
             res.AddHeader("X-ClickHouse-Format", format);
@@ -141,19 +141,17 @@ public sealed class ClickHouseStubServer : IDisposable
         return d;
     }
 
-    byte[] Process(string urlSql, byte[] body, Dictionary<string, string> prms, ref string format)
+    byte[] Process(byte[] body, Dictionary<string, string> prms, ref string format)
     {
         int off = body.Length >= 3 && body[0] == 0xEF && body[1] == 0xBB && body[2] == 0xBF ? 3 : 0;
-        if (Regex.IsMatch(urlSql, @"^\s*INSERT\b.*\bFORMAT\s+RowBinary\s*$", I))
-            return Insert(urlSql, body.AsSpan(off).ToArray());
         var head = Encoding.UTF8.GetString(body, off, Math.Min(body.Length - off, 64 * 1024));
         var im = Regex.Match(head, @"^\s*INSERT\b[^\n]*?\bFORMAT\s+RowBinary[ \t\r]*\n", I);
-        if (urlSql == "" && im.Success)
+        if (im.Success)
         {
             int nl = Array.IndexOf(body, (byte)'\n', off);
             return Insert(im.Value, body[(nl + 1)..]);
         }
-        var sql = urlSql + Encoding.UTF8.GetString(body, off, body.Length - off);
+        var sql = Encoding.UTF8.GetString(body, off, body.Length - off);
         byte[] result = [];
         foreach (var st in Sql.Statements(sql)) result = Run(st, prms, ref format);
         return result;
@@ -163,27 +161,18 @@ public sealed class ClickHouseStubServer : IDisposable
     {
         st = Sql.Substitute(st, prms).Trim();
         Match m;
-        if ((m = Regex.Match(st, @"^SELECT\s+version\(\)\s*,\s*timezone\(\)(?:\s+FORMAT\s+(\w+))?$", I)).Success)
+        if (Regex.IsMatch(st, @"^SELECT\s+version\(\)\s*,\s*timezone\(\)\s+FORMAT\s+TSV$", I))
         {
-            if (m.Groups[1].Success) format = m.Groups[1].Value;
-            var str = ChType.Parse("String");
-            return Encode(format, ["version()", "timezone()"], [str, str], [[ServerVersion, "UTC"]]);
+            format = "TSV";
+            return Encoding.UTF8.GetBytes($"{ServerVersion}\tUTC\n");
         }
         if ((m = Regex.Match(st, @"^CREATE\s+DATABASE\s+(IF\s+NOT\s+EXISTS\s+)?[`""]?(\w+)[`""]?", I)).Success)
             return NonQuery($"CREATE SCHEMA {m.Groups[1].Value}{Sql.Ident(m.Groups[2].Value)}");
         if ((m = Regex.Match(st, @"^CREATE\s+TABLE\s+(IF\s+NOT\s+EXISTS\s+)?([\w.`""]+)\s*\(", I)).Success)
             return CreateTable(st, m);
-        if ((m = Regex.Match(st, @"^CREATE\s+(OR\s+REPLACE\s+)?VIEW\s+(IF\s+NOT\s+EXISTS\s+)?([\w.`""]+)\s+AS\s+(.*)$", I)).Success)
-        {
-            var name = m.Groups[3].Value.Replace("`", "").Replace("\"", "");
-            var tr = Sql.Translate(m.Groups[4].Value, Find);
-            NonQuery($"CREATE {m.Groups[1].Value}VIEW {m.Groups[2].Value}{name} AS {tr.Sql}");
-            _tables[name] = new Table { Name = name, Bases = tr.Tables };
-            return [];
-        }
         var t = Sql.Translate(st, Find);
         if (t.Format != null) format = t.Format;
-        return Regex.IsMatch(t.Sql, @"^[\s(]*(SELECT|WITH|DESCRIBE|SHOW)\b", I) ? Query(t, format) : NonQuery(t.Sql);
+        return Regex.IsMatch(t.Sql, @"^[\s(]*(SELECT|WITH)\b", I) ? Query(t, format) : NonQuery(t.Sql);
     }
 
     Table Find(string name) => _tables.GetValueOrDefault(name.Replace("`", "").Replace("\"", ""));
@@ -213,12 +202,11 @@ public sealed class ClickHouseStubServer : IDisposable
         var defs = new List<string>();
         foreach (var def in Sql.SplitTop(st[(open + 1)..close], ',').Select(x => x.Trim()).Where(x => x != ""))
         {
-            if (Regex.IsMatch(def, @"^(INDEX|PROJECTION|CONSTRAINT)\b", I)) continue;
-            var cm = Regex.Match(def, @"^[`""]?(\w+)[`""]?\s+(\w+\s*(?:\((?>[^()]+|\((?<d>)|\)(?<-d>))*\))?)\s*(?:(DEFAULT|MATERIALIZED)\s+(.*?))?\s*(?:\bCODEC\s*\(.*\)|\bCOMMENT\s+'.*')?\s*$", I);
+            var cm = Regex.Match(def, @"^[`""]?(\w+)[`""]?\s+(\w+\s*(?:\((?>[^()]+|\((?<d>)|\)(?<-d>))*\))?)\s*(?:DEFAULT\s+(.*?))?\s*$", I);
             if (!cm.Success) throw new FormatException("Cannot parse column definition: " + def);
             var ct = ChType.Parse(cm.Groups[2].Value);
             t.Columns.Add((cm.Groups[1].Value, ct));
-            var dflt = cm.Groups[4].Success ? Sql.Expr(cm.Groups[4].Value) : ct.Name == "Nullable" ? null : ct.Literal(ct.Default());
+            var dflt = cm.Groups[3].Success ? Sql.Expr(cm.Groups[3].Value) : ct.Name == "Nullable" ? null : ct.Literal(ct.Default());
             defs.Add($"{Sql.Ident(cm.Groups[1].Value)} {ct.Duck()}" + (dflt == null ? "" : " DEFAULT " + dflt));
         }
         var rest = st[(close + 1)..];
@@ -228,7 +216,7 @@ public sealed class ClickHouseStubServer : IDisposable
             var a = em.Groups[2].Value.Split(',').Select(x => x.Trim().Trim('`', '"')).ToArray();
             (t.Sign, t.Version) = (a[0], a[1]);
         }
-        var om = Regex.Match(rest, @"\bORDER\s+BY\s+(.*?)\s*(?=\b(?:PARTITION\s+BY|PRIMARY\s+KEY|SAMPLE\s+BY|TTL|SETTINGS)\b|$)", I);
+        var om = Regex.Match(rest, @"\bORDER\s+BY\s+(.*?)\s*$", I);
         if (om.Success)
         {
             var k = om.Groups[1].Value.Trim();
@@ -246,7 +234,7 @@ public sealed class ClickHouseStubServer : IDisposable
     {
         var m = Regex.Match(header, @"INSERT\s+INTO\s+([\w.`""]+)\s*(?:\(([^)]*)\))?\s*FORMAT\s+RowBinary", I);
         var t = Find(m.Groups[1].Value);
-        if (!m.Success || t == null || t.Bases != null) throw new ArgumentException($"Table {m.Groups[1].Value} does not exist");
+        if (!m.Success || t == null) throw new ArgumentException($"Table {m.Groups[1].Value} does not exist");
         var cols = m.Groups[2].Success ? m.Groups[2].Value.Split(',').Select(x => x.Trim().Trim('`', '"')).ToArray() : t.Columns.Select(c => c.Name).ToArray();
         var types = cols.Select(c => t.Columns.FirstOrDefault(x => x.Name.Equals(c, StringComparison.OrdinalIgnoreCase)).Type
             ?? throw new ArgumentException($"No such column {c} in table {t.Name}")).ToArray();
@@ -356,38 +344,17 @@ public sealed class ClickHouseStubServer : IDisposable
 
     static byte[] Encode(string format, string[] names, ChType[] types, List<object[]> rows)
     {
+        if (format != "RowBinaryWithNamesAndTypes") throw new NotSupportedException("Unknown format " + format);
         using var ms = new MemoryStream();
-        if (format.StartsWith("RowBinary"))
+        using (var w = new BinaryWriter(ms, Encoding.UTF8, true))
         {
-            using var w = new BinaryWriter(ms, Encoding.UTF8, true);
             var str = ChType.Parse("String");
-            if (format == "RowBinaryWithNamesAndTypes")
-            {
-                ChType.WriteVarint(w, (ulong)names.Length);
-                foreach (var n in names) str.Write(w, n);
-                foreach (var ty in types) str.Write(w, ty.ToString());
-            }
-            else if (format != "RowBinary") throw new NotSupportedException("Unknown format " + format);
+            ChType.WriteVarint(w, (ulong)names.Length);
+            foreach (var n in names) str.Write(w, n);
+            foreach (var ty in types) str.Write(w, ty.ToString());
             foreach (var row in rows)
                 for (int i = 0; i < types.Length; i++) types[i].Write(w, row[i]);
         }
-        else if (format is "TabSeparated" or "TSV")
-        {
-            var sb = new StringBuilder();
-            foreach (var row in rows) sb.Append(string.Join('\t', row.Select(Text))).Append('\n');
-            ms.Write(Encoding.UTF8.GetBytes(sb.ToString()));
-        }
-        else throw new NotSupportedException("Unknown format " + format);
         return ms.ToArray();
     }
-
-    static string Text(object v) => v switch
-    {
-        null => "\\N",
-        DateTime d => d.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture),
-        bool b => b ? "true" : "false",
-        string s => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n"),
-        IList l => "[" + string.Join(",", l.Cast<object>().Select(Text)) + "]",
-        _ => Convert.ToString(v, CultureInfo.InvariantCulture)
-    };
 }

@@ -10,11 +10,9 @@ internal sealed class Table
     public List<(string Name, ChType Type)> Columns = [];
     public List<string> Key = [];
     public string Sign, Version;
-    public List<Table> Bases;
 
     public ChType Find(string col, Type net) =>
-        Bases != null ? Bases.Select(b => b.Find(col, net)).FirstOrDefault(t => t != null)
-            : Columns.Where(c => c.Name.Equals(col, StringComparison.OrdinalIgnoreCase) && c.Type.Net() == net).Select(c => c.Type).FirstOrDefault();
+        Columns.Where(c => c.Name.Equals(col, StringComparison.OrdinalIgnoreCase) && c.Type.Net() == net).Select(c => c.Type).FirstOrDefault();
 }
 
 internal sealed class Translated

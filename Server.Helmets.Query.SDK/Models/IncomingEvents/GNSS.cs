@@ -1,4 +1,4 @@
-// GNSS messages: location data points and satellite info (stand-ins for generated protobuf messages).
+// GNSS messages: location data points and satellite info (the SDK's incoming device messages, written here with what src/ uses).
 using Server.Helmets.Query.SDK.Enums;
 
 namespace Server.Helmets.Query.SDK.Models.IncomingEvents;

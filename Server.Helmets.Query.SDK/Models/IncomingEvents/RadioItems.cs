@@ -1,4 +1,4 @@
-// Radio items reported by a helmet: BLE advertisements and DLRP packets (stand-ins for generated protobuf messages).
+// Radio items reported by a helmet: BLE advertisements and DLRP packets (the SDK's incoming device messages, written here with what src/ uses).
 using Google.Protobuf;
 
 namespace Server.Helmets.Query.SDK.Models.IncomingEvents;

@@ -1,4 +1,4 @@
-// Sensor messages reported by a helmet; EventTime is encoded by EventTimeDecoder (stand-ins for generated protobuf messages).
+// Sensor messages reported by a helmet; EventTime is encoded by EventTimeDecoder (the SDK's incoming device messages, written here with what src/ uses).
 using Server.Helmets.Query.SDK.Enums;
 using ChargeStateEnum = Server.Helmets.Query.SDK.Enums.ChargeState;
 
