@@ -1,7 +1,5 @@
 // Stand-in for a ClickHouse server: answers ClickHouse.Client's HTTP requests on 127.0.0.1 from an in-memory DuckDB.
 using System.Collections.Concurrent;
-using System.Collections;
-using System.Globalization;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
