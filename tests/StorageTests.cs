@@ -53,6 +53,24 @@ public class StorageTests(ClickHouseFixture ch)
         Assert.Equal(T0.AddMinutes(10).AddSeconds(1), rows[1].ReceivedTime);
     }
 
+    private class SerialRow { public object Serial { get; set; } }
+
+    [Fact]
+    public async Task BulkInsert_ThatFails_Throws_AndWritesNoBatchTwice()
+    {
+        long s = New();
+        async Task<long> Count() => (await ch.States.QueryAsync("SELECT count() FROM inventory.Comment WHERE Serial = {serial:Int64}",
+            new() { ["serial"] = s })).Single();
+
+        // The last row's serial doesn't fit the Int64 column, so its batch fails after the first one is written.
+        SerialRow[] rows = [.. Enumerable.Range(0, 100_000).Select(_ => new SerialRow { Serial = s }), new SerialRow { Serial = "x" }];
+        await Assert.ThrowsAnyAsync<Exception>(() => Insert(ch, "inventory.Comment", rows));
+        Assert.Equal(100_000, await Count());
+
+        // A lone bad row fails every try, and the insert does not pass as written.
+        await Assert.ThrowsAnyAsync<Exception>(() => Insert(ch, "inventory.Comment", new SerialRow { Serial = "x" }));
+    }
+
     [Fact]
     public async Task LastMetrics_GiveTheNewestRowPerSerialInTheRange()
     {

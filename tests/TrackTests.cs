@@ -89,6 +89,7 @@ public class TrackTests
     {
         var factory = Factory();
         Assert.Null(factory.Create([], 100));
+        Assert.Empty(factory.Create([Unknown(0), Unknown(10)], 100).Features);
         Assert.Null(factory.Create(Req(), null, []));
         Assert.Empty(factory.Create(Req(), null, [Unknown(0), Unknown(10)]).Features);
     }

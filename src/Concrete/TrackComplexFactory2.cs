@@ -204,6 +204,12 @@ namespace Server.Helmets.Query.Repository.Concrete
                 trackList.AddLast(prev);
             }
 
+            // Unknown points alone draw no track, as in the window form.
+            if (prev == null)
+            {
+                return res;
+            }
+
             if (!trackList.Last().Equals(prev))
             {
                 trackList.AddLast(prev);

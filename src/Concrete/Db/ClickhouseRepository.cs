@@ -86,6 +86,9 @@ namespace Server.Helmets.Query.Repository.Concrete.Db
                         string typeName = $"{typeof(T)}".Split(".").LastOrDefault();
                         LogError($"BulkInsertAsync, type: {typeName}, count: {values.Length}, iter: {iter}", ex.ToString());
                     }
+                    // A retry writes every row again, so it runs only while no batch has been written.
+                    if (iter == 3 || bulkCopy.RowsWritten > 0)
+                        throw;
                     await Task.Delay(500);
                 }
             }

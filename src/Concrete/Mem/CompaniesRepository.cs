@@ -36,8 +36,9 @@ namespace Server.Helmets.Query.Repository.Concrete.Mem
                 // empty rather than partially filled.
                 _index = new ConcurrentDictionary<int, CompanyResponse>(data.Data.ToDictionary(x => x.Id, x => x));
                 // Cached configs belong to the previous company list, so they are dropped to be
-                // reparsed from the new data.
-                _configs.Clear();
+                // reparsed from the new data; a GetConfig still reading the old list writes into the
+                // dropped map.
+                _configs = new ConcurrentDictionary<int, CompanyConfig?>();
             }
             catch (Exception err)
             {
@@ -50,6 +51,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Mem
 
         private CompanyConfig? GetConfig(int companyId)
         {
+            var configs = _configs;
             try
             {
                 if (companyId <= 0)
@@ -58,27 +60,27 @@ namespace Server.Helmets.Query.Repository.Concrete.Mem
                 }
                 // A cached null counts as a hit, so a company with no config or an unparsable one
                 // is not retried until the next Set.
-                if (_configs.TryGetValue(companyId, out CompanyConfig? config))
+                if (configs.TryGetValue(companyId, out CompanyConfig? config))
                 {
                     return config;
                 }
                 var company = GetCompany(companyId);
                 if (company?.Config == null)
                 {
-                    _configs[companyId] = null;
+                    configs[companyId] = null;
                     return null;
                 }
                 // Config arrives as an untyped object; a round trip through JSON maps it onto
                 // CompanyConfig, ignoring fields it does not declare.
                 var str = JsonConvert.SerializeObject(company.Config);
                 config = JsonConvert.DeserializeObject<CompanyConfig>(str, jsonSettingsNewton);
-                _configs[companyId] = config;
+                configs[companyId] = config;
                 return config;
             }
             catch (JsonSerializationException jsonEx)
             {
                 _logger.LogWarning($"CompanyId: {companyId}, {jsonEx.Message}");
-                _configs[companyId] = null;
+                configs[companyId] = null;
                 return null;
             }
             catch (Exception err)

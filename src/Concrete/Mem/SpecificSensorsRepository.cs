@@ -50,11 +50,9 @@ namespace Server.Helmets.Query.Repository.Concrete.Mem
 
         public void SetCondition<T>(T entity) where T : class, IInventorySpecific, new()
         {
-            // Check-then-insert is not atomic; two concurrent first writes for one serial can each
-            // create an inner map, and one of them is lost.
             if (!_index.TryGetValue(entity.Serial, out ConcurrentDictionary<Type, SpecificSensor>? dict))
             {
-                dict = _index[entity.Serial] = new ConcurrentDictionary<Type, SpecificSensor>();
+                dict = _index.GetOrAdd(entity.Serial, _ => new ConcurrentDictionary<Type, SpecificSensor>());
             }
             if(dict.TryGetValue(typeof(T), out SpecificSensor? existing))
             {
@@ -81,7 +79,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Mem
         {
             if (!_index.TryGetValue(entity.Serial, out ConcurrentDictionary<Type, SpecificSensor>? dict))
             {
-                dict = _index[entity.Serial] = new ConcurrentDictionary<Type, SpecificSensor>();
+                dict = _index.GetOrAdd(entity.Serial, _ => new ConcurrentDictionary<Type, SpecificSensor>());
             }
             dict[typeof(T)] = new SpecificSensor()
             {

@@ -22,7 +22,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Db.Inventory {
         /// </summary>
         public Task<IEnumerable<T>> GetConditionAsync<T>(ISpecificConditionRequest request) where T : class, IInventorySpecificMetrics, new() {
             if (request == null) {
-                return null;
+                return Task.FromResult<IEnumerable<T>>(null);
             }
 
             return _stateRepo.GetMetricsAsync<T>(new MetricsRequest() {
@@ -39,7 +39,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Db.Inventory {
         /// </summary>
         public Task<IEnumerable<T>> GetEventsAsync<T>(IEventsRequest request) where T : class, IInventorySpecificMetrics, new() {
             if (request == null) {
-                return null;
+                return Task.FromResult<IEnumerable<T>>(null);
             }
 
             return _stateRepo.GetMetricsAsync<T>(new MetricsRequest() {
@@ -56,7 +56,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Db.Inventory {
         /// </summary>
         public Task<IEnumerable<T>> GetPrevEventAsync<T>(T curEvent) where T : class, IInventorySpecificMetrics, new() {
             if (curEvent == null) {
-                return null;
+                return Task.FromResult<IEnumerable<T>>(null);
             }
 
             return _stateRepo.GetMetricsAsync<T>(new MetricsRequest() {

@@ -113,9 +113,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Db.Report
         {
             if (request == null)
             {
-                // Returns a null Task rather than a completed one, so awaiting this call with a
-                // null request throws.
-                return null;
+                return Task.FromResult<IEnumerable<ReportActivity>>(null);
             }
 
             string prefix = "s.";
