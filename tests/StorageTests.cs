@@ -59,13 +59,11 @@ public class StorageTests(ClickHouseFixture ch)
     public async Task BulkInsert_ThatFails_Throws_AndWritesNoBatchTwice()
     {
         long s = New();
-        async Task<long> Count() => (await ch.States.QueryAsync("SELECT count() FROM inventory.Comment WHERE Serial = {serial:Int64}",
-            new() { ["serial"] = s })).Single();
 
         // The last row's serial doesn't fit the Int64 column, so its batch fails after the first one is written.
         SerialRow[] rows = [.. Enumerable.Range(0, 100_000).Select(_ => new SerialRow { Serial = s }), new SerialRow { Serial = "x" }];
         await Assert.ThrowsAnyAsync<Exception>(() => Insert(ch, "inventory.Comment", rows));
-        Assert.Equal(100_000, await Count());
+        Assert.Equal([100_000L], await ch.States.QueryAsync("SELECT count() FROM inventory.Comment WHERE Serial={serial:Int64}", new() { ["serial"] = s }));
 
         // A lone bad row fails every try, and the insert does not pass as written.
         await Assert.ThrowsAnyAsync<Exception>(() => Insert(ch, "inventory.Comment", new SerialRow { Serial = "x" }));

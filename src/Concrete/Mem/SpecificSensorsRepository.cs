@@ -50,10 +50,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Mem
 
         public void SetCondition<T>(T entity) where T : class, IInventorySpecific, new()
         {
-            if (!_index.TryGetValue(entity.Serial, out ConcurrentDictionary<Type, SpecificSensor>? dict))
-            {
-                dict = _index.GetOrAdd(entity.Serial, _ => new ConcurrentDictionary<Type, SpecificSensor>());
-            }
+            var dict = _index.GetOrAdd(entity.Serial, _ => new ConcurrentDictionary<Type, SpecificSensor>());
             if(dict.TryGetValue(typeof(T), out SpecificSensor? existing))
             {
                 var existingEntity = (T)existing.Metrics!;
@@ -77,10 +74,7 @@ namespace Server.Helmets.Query.Repository.Concrete.Mem
         /// </summary>
         public void SetConditionForced<T>(T entity) where T : class, IInventorySpecific, new()
         {
-            if (!_index.TryGetValue(entity.Serial, out ConcurrentDictionary<Type, SpecificSensor>? dict))
-            {
-                dict = _index.GetOrAdd(entity.Serial, _ => new ConcurrentDictionary<Type, SpecificSensor>());
-            }
+            var dict = _index.GetOrAdd(entity.Serial, _ => new ConcurrentDictionary<Type, SpecificSensor>());
             dict[typeof(T)] = new SpecificSensor()
             {
                 Time = DateTimeOffset.UtcNow,
