@@ -98,6 +98,8 @@ public class MemCacheTests
         repo.SetConditionForced(new InventoryBattery { Serial = 1, EventTime = t0.AddMinutes(-1), BatterySoc = 40 });
         Assert.Equal(40, repo.GetCondition<InventoryBattery>(new ConditionRequest { HelmetSerial = 1 }).BatterySoc);
 
+        // The first clear comes one minute after Start; the gap keeps the last store older than that.
+        await Task.Delay(TimeSpan.FromSeconds(2));
         using var cts = new CancellationTokenSource();
         var helper = new SpecificSensorConditionHelper(NullLogger<SpecificSensorConditionHelper>.Instance, null, repo);
         var process = helper.Start(cts.Token);
